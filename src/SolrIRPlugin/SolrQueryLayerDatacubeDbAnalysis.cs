@@ -1,0 +1,12 @@
+namespace SolrIRPlugin
+{
+    /// <summary>
+    /// Datacube view that uses the Datacube FS behaviour unchanged.
+    /// </summary>
+    public class SolrQueryLayerDatacubeDbAnalysis : SolrQueryLayerDatacubeFS
+    {
+        public SolrQueryLayerDatacubeDbAnalysis() : base()
+        {
+        }
+    }
+}

@@ -1,0 +1,21 @@
+using SolrIRPlugin.SolrQuery;
+using SolrIRPlugin.SolrResults;
+using HandlerTypes = Pelvevel.InfoRetrieval.Constants.HandlerTypes;
+using DM2ContentIndexingMsg;
+using SolrOperationType = SolrIRPlugin.SolrQueryLayer.SolrOperationType;
+using Pelvevel.InfoRetrieval;
+using SolrIRPlugin.SchemaUtil;
+
+namespace SolrIRPlugin
+{
+    /// <summary>
+    /// Adds nothing to SolrQueryLayerDownloadCenter; every query behaviour is inherited unchanged.
+    /// </summary>
+    public class SolrQueryLayerSoftwareStore : SolrQueryLayerDownloadCenter
+    {
+        public SolrQueryLayerSoftwareStore()
+            : base()
+        {
+        }
+    }
+}

@@ -1,0 +1,4 @@
+namespace org.apache.solr.SolrSharp.Query.Highlights {
+    public enum HighlightFormatter { Simple }
+    public enum HighlightFragmenter { Gap, Regex }
+}

@@ -1,0 +1,8 @@
+namespace org.apache.solr.SolrSharp.Query.Parameters
+{
+    public enum ParameterJoin
+    {
+        AND,
+        OR
+    }
+}
