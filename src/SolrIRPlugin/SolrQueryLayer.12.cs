@@ -17,9 +17,7 @@ using Pelvevel.Utils;
 using QueryStringParser.TreeModel;
 using QueryStringParser.TreeModel.FunctionExpressionNodes;
 
-using static DM2ContentIndexingMsg.gResultSet.resultSetType.searchResponseInfo.facetInfo.facetFields;
 using static Pelvevel.InfoRetrieval.Constants.ExtendedParams;
-using static DM2ContentIndexingMsg.gResultSet.resultSetType.searchResponseInfo;
 using static databrowseMsg.IdentityParameter;
 using static DM2WebLib.InfoRetrievalProxy;
 using databrowseMsg;

@@ -10,7 +10,7 @@ using CVInfoRetrievalService.DataContract;
 using DM2ContentIndexingMsg;
 using Pelvevel.InfoRetrieval;
 using DM2WebLib;
-using static Pelvevel.InfoRetrieval.Constants;
+using Pelvevel.InfoRetrieval.Constants;
 using org.apache.solr.SolrSharp.Configuration;
 using org.apache.solr.SolrSharp.Query;
 using org.apache.solr.SolrSharp.Configuration.Schema;

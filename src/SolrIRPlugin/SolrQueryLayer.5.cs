@@ -60,7 +60,6 @@ namespace SolrIRPlugin
 
         public bool EnableJSONFacets { get; set; }
 
-        public bool IsCloudMode { get { return isSolrCloudMode; } }
         #endregion
 
         /// <summary>
@@ -99,7 +98,7 @@ namespace SolrIRPlugin
                                 propPopulated |= PopulateTeamsItems(propertyNode, propName, propValue, resultItem);
 
                                 //Victoria archiver use turboguid as the uniqueidentifier
-                                if (resultItem.appType == (int)Constants.CvApplicationTypes.CV_VICTORIA_ARCHIVER && string.IsNullOrEmpty(resultItem.turboGuid))
+                                if (resultItem.appType == (int)Pelvevel.InfoRetrieval.Constants.CvApplicationTypes.CV_VICTORIA_ARCHIVER && string.IsNullOrEmpty(resultItem.turboGuid))
                                 {
                                     // This check runs once per property, not once per item. It
                                     // only copies documentId after "atyp"/"AppType" and

@@ -10,8 +10,6 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Xml.Serialization;
 using CommonMsg = CvEntitiesMsg;
-using DM2ContentIndexingMsg = DM2DNXWebLib.DM2ContentIndexingMsg;
-using databrowseMsg = DM2DNXWebLib.databrowseMsg;
 using DM2WebLib;
 using XmlDNXMessage;
 using DM2WebLib.Utils;
@@ -24,51 +22,6 @@ namespace SolrIRPlugin
 
     public partial class SolrQueryLayer : Pelvevel.InfoRetrieval.IQueryLayer
     {
-        protected bool isMixedSchema = false;
-
-        protected const string Language_Suffix = "_lang";
-        protected SolrSearcher solrSearcher = null;
-        /// <summary>
-        /// The map is static, so it is shared by every query layer instance in the process, and
-        /// keys compare as the dictionary's comparer dictates.
-        /// </summary>
-        protected static Dictionary<string, string> indexProfileMap = null;
-
-        //Mapping containing additional infor like identity, offset and count for facets
-        protected Dictionary<string, FacetAdditionalInfo> facetsAdditionalInfo = null;
-        
-        //Mapping containing selected facets
-        protected Dictionary<string, List<string>> selectedFacets = null;
-
-        //Mapping containing custom facets
-        protected Dictionary<string, List<string>> customFacets = null;
-
-        //List containing the host machine details
-        protected List<Pelvevel.InfoRetrieval.HostInfo> hosts = null;
-
-        //List containing the solr indexing client field names
-        protected List<string> clientFieldNames = null;
-
-        //List containing the solr indexing solr field names
-        protected List<string> solrFieldNames = null;
-        
-        // Dictionary containing stats query and the associated range/date/string fields details which are being played around with
-        // from the Stats.Query option. While fetching the response ---1) we fetch these details out using the Stats.Query key and 
-        // append it correctly in the correct tree structure of stats information because the Solr Server returns it with only the Stats.Query key
-        // 2) We check for every query and parameter type and add the parameters associated and let us ldeprecate. Remove that query entry from this dictionary.
-        // 3) When there is some query which does not have a matching key in this dictionary then we ignore that particular item. This should never happen
-        // but in case it happens then we should get this information into the logs
-
-        private Dictionary<string, List<StatsQueryMap>> statsQueryMap = null;
-        
-
-        public List<string> Languages { get; set; }
-
-        public HashSet<string> LocalizedFields { get; set; }
-        public bool ValidateFields { get; set; }
-
-        protected DM2WebLib.EvDebugDM2Wrapper logger;
-        protected List<string> pingFailedSolrHosts = null;
 
         /// <summary>
         /// Make sure that server at index 0 is of Current Query Layer type

@@ -163,7 +163,7 @@ namespace SolrIRPlugin
                     {
                         //For File System facet, Ignore any email based facets
                         if (!enableFileSearch && enableEmailSearch &&
-                            Constants.IProfileFields.FileSystemOnlyFacets.Any(f => string.Equals(f, s, CvStringComparison.InvariantCultureIgnoreCase)))
+                            Pelvevel.InfoRetrieval.Constants.IProfileFields.FileSystemOnlyFacets.Any(f => string.Equals(f, s, CvStringComparison.InvariantCultureIgnoreCase)))
                         {
                             logger.DebugLvl("SolrQueryLayer::SetFacetQuery", ALLogLevels.DEBUG3, $"Ignoring facet [{s}] as it is a file system facet and not applicable for current view");
                             continue;
@@ -678,7 +678,7 @@ namespace SolrIRPlugin
 
             var clientFieldName = GetClientFieldName(s);
             List<string> list;
-            ExtendedSearchParameters.TryGetValue(Constants.ExtendedParams.customFacets.ToString(), out list);
+            ExtendedSearchParameters.TryGetValue(Pelvevel.InfoRetrieval.Constants.ExtendedParams.customFacets.ToString(), out list);
             // Facets the client asked for as custom facets get no default request here; their
             // buckets come only from the query facets added in AddQueryFacet.
             if (list == null || !list.Contains(clientFieldName))

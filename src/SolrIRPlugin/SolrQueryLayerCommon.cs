@@ -8,7 +8,6 @@ using SolrIRPlugin.Data;
 using SolrIRPlugin.SchemaUtil;
 using SolrIRPlugin.SolrQuery;
 using SolrIRPlugin.SolrResults;
-using SolrOperationType = SolrIRPlugin.SolrQueryLayer.SolrOperationType;
 
 namespace SolrIRPlugin
 {
@@ -30,9 +29,9 @@ namespace SolrIRPlugin
             {
                 foreach (KeyValuePair<string, string> keyValuePair in extraParams)
                 {
-                    Constants.EdgeExtendedParams eResult = Constants.EdgeExtendedParams.edge_param_unknown;
+                    Pelvevel.InfoRetrieval.Constants.EdgeExtendedParams eResult = Pelvevel.InfoRetrieval.Constants.EdgeExtendedParams.edge_param_unknown;
                     Enum.TryParse(keyValuePair.Key, out eResult);
-                    if (eResult == Constants.EdgeExtendedParams.routingkey)
+                    if (eResult == Pelvevel.InfoRetrieval.Constants.EdgeExtendedParams.routingkey)
                     {
                         this.SetRoutingKey(queryBuilder, keyValuePair.Value);
                     }

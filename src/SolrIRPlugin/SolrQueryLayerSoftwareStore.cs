@@ -2,7 +2,6 @@ using SolrIRPlugin.SolrQuery;
 using SolrIRPlugin.SolrResults;
 using HandlerTypes = Pelvevel.InfoRetrieval.Constants.HandlerTypes;
 using DM2ContentIndexingMsg;
-using SolrOperationType = SolrIRPlugin.SolrQueryLayer.SolrOperationType;
 using Pelvevel.InfoRetrieval;
 using SolrIRPlugin.SchemaUtil;
 

@@ -10,7 +10,7 @@ using Pelvevel.Logger;
 using System.Web;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
-using static DM2ContentIndexingMsg;
+using DM2ContentIndexingMsg;
 using XmlManagedMsg;
 
 namespace SolrIRPlugin.SolrQuery

@@ -11,7 +11,6 @@ using System.Text;
 using System.Web;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
-using static DM2ContentIndexingMsg;
 
 namespace SolrIRPlugin.SolrQuery
 {

@@ -23,9 +23,10 @@ namespace SolrIRPlugin.Streaming
         };
 
         /// <summary>
-        /// Sort clause on the field named MergeField, ascending.
+        /// Every stream joined by CombineStreams is sorted on this key before the merge, because a
+        /// merge only accepts inputs ordered by its own criteria.
         /// </summary>
-        public static readonly string MERGE_STREAM_SORT_FIELD = $"MergeField {SORT_ASC}";
+        public static readonly string MERGE_STREAM_SORT_FIELD = $"{FACET_COUNT_FIELD} {SORT_ASC}";
         public const string METRICS_SUM = "sum";
         public const string METRICS_AVG = "avg";
         public const string METRICS_MIN = "min";
@@ -33,7 +34,7 @@ namespace SolrIRPlugin.Streaming
         public const string METRICS_COUNT = "count";
 
         public static readonly string DUPLICATE_GROUP_COUNT = "DuplicateGroupCount";
-        public static readonly string OVERALL_STAT_PREFIX = "Overall_";
+        public static readonly string OVERALL_STAT_PREFIX = "overall";
         public static readonly string GROUP_PROPERTY_NAME = "group";
     }
 }

@@ -5,7 +5,7 @@ namespace SolrIRPlugin.Streaming
     using System.Collections.Generic;
     using Pelvevel.InfoRetrieval;
     using org.apache.solr.SolrSharp;
-    using static Pelvevel.InfoRetrieval.Constants;
+    using Pelvevel.InfoRetrieval.Constants;
 
     /// <summary>
     /// Builds a Solr select expression that can rename fields with "as" and swap matching values

@@ -13,23 +13,6 @@ namespace SolrIRPlugin.SolrSharpBase.Configuration
         {
         }
     }
-    [AttributeUsage(AttributeTargets.Field, Inherited = false, AllowMultiple = false)]
-    public class OpTypeInfo : Attribute
-    {
-        string operationName;
-        Type typeOf;
-
-        public System.Type TypeOf
-        {
-            get { return this.typeOf; }
-            set { this.typeOf = value; }
-        }
-        public string OperationName
-        {
-            get { return operationName; }
-            set { this.operationName = value; }
-        }
-    }
 
     /// <summary>
     /// Collects field options as strings keyed by the option's name and serializes them as a single
@@ -38,6 +21,10 @@ namespace SolrIRPlugin.SolrSharpBase.Configuration
     /// </summary>
     public abstract class BaseFieldObject : IOpObject
     {
+        public List<string> GetKeyNames()
+        {
+            throw new System.NotImplementedException();
+        }
 
         public enum Option
         {
