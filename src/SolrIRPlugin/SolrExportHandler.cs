@@ -1,7 +1,5 @@
 using DM2ContentIndexingMsg;
-using DM2SolrSearcher;
 using DM2WebLib;
-using dmWebServiceClient;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 using SolrIRPlugin.SolrExport;
@@ -16,7 +14,6 @@ using System.Net;
 using System.Reflection;
 using System.Threading;
 using System.Threading.Tasks;
-using CVLogger = DM2WebLib.ManagedLogger;
 
 namespace SolrIRPlugin
 {

@@ -1,9 +1,6 @@
 using DM2WebLib.DM2Cache;
 using DM2WebLib.Utils;
 using org.apache.solr.SolrSharp.Configuration;
-using org.apache.solr.SolrSharp.Query.Operators;
-using org.apache.solr.SolrSharp.Util;
-using SolrIRPlugin.Constants;
 using SolrIRPlugin.Streaming;
 using System;
 using System.Collections.Generic;

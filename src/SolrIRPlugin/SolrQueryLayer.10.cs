@@ -1,24 +1,8 @@
 using System;
 using System.Collections.Generic;
 using Pelvevel.InfoRetrieval;
-using DbSearchResult;
 using System.Linq;
-using DM2EntityDataModel;
-using DM2Logging;
-using SolrIRPlugin.SolrConstants.QueryConstants;
-using SimpleJSON;
 using DM2WebLib;
-using SolrIRPlugin.QueryFormat;
-using SolrIRPlugin.SolrConstants;
-using SolrIRPlugin.SolrProcQueue;
-using SolrIRPlugin.RequestResponseHandler.QueryRequestResponseHandler;
-using DM2DNXWebLib.DecodeData.ResultRowDecoder;
-using SolrIRPlugin.QueryFormat.Metadata;
-using SolrIRPlugin.SolrConfigurator;
-using QueryLanguageProcessor.LanguageParser;
-using QueryLanguageProcessor.LanguageTokenizer;
-using QueryLanguageProcessor.LanguageTokenizer.TokenFilter;
-using QueryLanguageProcessor.ExternalLanguageInterface;
 
 namespace SolrIRPlugin
 {
@@ -131,7 +115,7 @@ namespace SolrIRPlugin
                 if (subFacet.advOptions?.subFacets?.Count > 0)
                 {
                     this.CopySubFacetsToFacetParam(param, subFacet);
-                    var paramSubFacet = param.subFacets;
+                    List<databrowseMsg.FacetInfo> paramSubFacet = param.subFacets;
                     foreach (KeyValuePair<string, List<SolrResults.JSONFacetResponseField>> subRespField in response.Facets)
                     {
                         int index = -1;

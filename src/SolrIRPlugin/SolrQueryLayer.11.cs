@@ -2,10 +2,8 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 
-using Pelvevel.Search.Interface;
 using Pelvevel.InfoRetrieval;
 using CvEntitiesMsg;
-using CvIndexingMsg;
 using databrowseMsg;
 using Pelvevel.Utils;
 namespace SolrIRPlugin

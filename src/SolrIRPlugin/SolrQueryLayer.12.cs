@@ -8,17 +8,12 @@ using System.Diagnostics;
 
 using Pelvevel.InfoRetrieval;
 using Pelvevel.InfoRetrieval.Constants;
-using Pelvevel.Music.DataStructures;
 using DM2WebLib;
 using org.apache.solr.SolrSharp.Configuration;
 using org.apache.solr.SolrSharp.Query;
-using QueryStringParser;
 using Pelvevel.Utils;
-using QueryStringParser.TreeModel;
-using QueryStringParser.TreeModel.FunctionExpressionNodes;
 
 using static Pelvevel.InfoRetrieval.Constants.ExtendedParams;
-using static databrowseMsg.IdentityParameter;
 using static DM2WebLib.InfoRetrievalProxy;
 using databrowseMsg;
 using SolrIRPlugin.SolrResults;
@@ -27,14 +22,8 @@ using System.Net.Http;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 using SolrIRPlugin.SolrQuery;
-using SolrIRPlugin.SolrStreaming;
 using SolrIRPlugin.Streaming;
 using SolrIRPlugin.Streaming.StreamResults;
-using SolrIRPlugin.Streaming.Exports;
-using SolrIRPlugin.Streaming.Decorators;
-using SolrIRPlugin.Streaming.Sources;
-using SolrIRPlugin.StreamingExpression.Evaluators;
-using SolrIRPlugin.Streaming.Sources.Common;
 
 namespace SolrIRPlugin
 {
@@ -254,13 +243,13 @@ namespace SolrIRPlugin
         }
 
         /// <summary>
-        /// CvStream callers get the raw stream wrapped; every other return type gets a reader that
+        /// RAW_STREAM callers get the raw stream wrapped; every other return type gets a reader that
         /// parses the Solr response using this layer and the builder.
         /// </summary>
         protected object ConvertStream(Stream streamResult, StreamBuilder builder)
         {
             object ret;
-            if (StreamingReturnType == StreamReturnType.CvStream)
+            if (StreamingReturnType == StreamReturnType.RAW_STREAM)
             {
                 ret = new CVStream("SolrCloud", streamResult);
             }

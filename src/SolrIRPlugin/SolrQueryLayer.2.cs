@@ -4,14 +4,12 @@ using System.Collections.Generic;
 using SolrIRPlugin.SolrResults;
 using org.apache.solr.SolrSharp.Configuration;
 using org.apache.solr.SolrSharp.Query;
-using org.apache.solr.SolrSharp.Response;
 using SolrIRPlugin.SolrQuery;
 using DM2WebLib;
 using System.Text;
 using DM2ContentIndexingMsg;
 using DM2WebLib.Utils;
 using Pelvevel.InfoRetrieval;
-using Pelvevel.InfoRetrieval.Indexing;
 using System.Linq;
 using databrowseMsg;
 

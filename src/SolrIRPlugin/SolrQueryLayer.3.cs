@@ -5,10 +5,7 @@ using DM2ContentIndexingMsg;
 using DM2WebLib;
 using org.apache.solr.SolrSharp.Configuration;
 using org.apache.solr.SolrSharp.Query;
-using org.apache.solr.SolrSharp.Query.Filter;
-using org.apache.solr.SolrSharp.Query.Function;
 using SolrIRPlugin.SolrQuery;
-using SolrIRPlugin.SolrQuery.Analytics;
 using SolrIRPlugin.SolrResults;
 using SolrIRPlugin.Streaming.StreamResults;
 using System;
@@ -507,7 +504,7 @@ namespace SolrIRPlugin
             if (cacheQueryBuilder && !string.IsNullOrEmpty(queryBuilderCacheKey))
             {
                 // add to cache
-                DM2Cache.CacheImpl.Add(queryBuilderCacheKey, queryBuilder, DM2Cache.CacheImpl.CacheEntity.QueryBuilderForDisplayExport);
+                DM2WebLib.DM2Cache.CacheImpl.Add(queryBuilderCacheKey, queryBuilder, DM2WebLib.DM2Cache.CacheImpl.CacheEntity.QueryBuilderForDisplayExport);
             }
 
             return queryBuilder;
@@ -515,9 +512,9 @@ namespace SolrIRPlugin
 
         public Dictionary<string, string> GetExportMap()
         {
-            // The cache key depends on the searcher's ToString() value. The cast returns null if
-            // nothing is cached under that key.
-            return (Dictionary<string, string>)DM2Cache.CacheImpl.Get($"SOLR_Export_Field_{solrSearcher}");
+            // The key is the one GetSolrFieldForExport stores the map under. The cast returns null
+            // if nothing is cached under that key.
+            return (Dictionary<string, string>)DM2WebLib.DM2Cache.CacheImpl.Get($"SOLR_Export_Field_{solrServerURL}");
         }
 
         protected object SearchSuggestion(String queryString, bool findAny = false)

@@ -5,7 +5,6 @@ using System.Collections.Generic;
 using System.Linq;
 using System.IO;
 using System.Net;
-using DM2DNXWebLib;
 using CVInfoRetrievalService.DataContract;
 using DM2ContentIndexingMsg;
 using Pelvevel.InfoRetrieval;

@@ -2,25 +2,19 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Xml;
-using CoreCompat.System.Configuration;
 using CvDotNetCoreStub;
 
 namespace SolrIRPlugin
 {
     using Pelvevel.InfoRetrieval.Constants;
-    using EnterpriseSearch.Lib.Models.Results;
     using DM2ContentIndexingMsg;
-    using DM2Utils;
     using DM2WebLib;
     using DM2WebLib.Utils;
-    using DM2WebUtil;
     using org.apache.solr.SolrSharp;
     using org.apache.solr.SolrSharp.Configuration;
-    using org.apache.solr.SolrSharp.Exceptions;
     using System.Text;
     using DM2ContentIndexingMsg.DM2ContentIndexingMsgUtil;
     using SolrIRPlugin.SolrQuery;
-    using SolrIRPlugin.SolrQuery.DM2FacetsRequest;
     using Pelvevel.Utils;
     using AppMsg;
 

@@ -1,9 +1,6 @@
 using CvDotNetCoreStub;
 using org.apache.solr.SolrSharp.Configuration;
-using org.apache.solr.SolrSharp.FacetParameters;
 using org.apache.solr.SolrSharp.Query;
-using org.apache.solr.SolrSharp.Query.Utils;
-using org.apache.solr.SolrSharp.Utils;
 using Newtonsoft.Json;
 using System;
 using System.Collections.Generic;
@@ -11,14 +8,11 @@ using System.Linq;
 using System.Xml.Serialization;
 using CommonMsg = CvEntitiesMsg;
 using DM2WebLib;
-using XmlDNXMessage;
 using DM2WebLib.Utils;
 
 namespace SolrIRPlugin
 {
     using System.Linq;
-    using SolrIRPlugin.Parser;
-    using SolrQueryResponse = org.apache.solr.SolrSharp.Utils.SolrQueryResponse;
 
     public partial class SolrQueryLayer : Pelvevel.InfoRetrieval.IQueryLayer
     {

@@ -1,18 +1,10 @@
 using System;
 using System.Collections.Generic;
-using DM2WebLib.DataObjects;
 using DM2WebLib.Utils;
 using org.apache.solr.SolrSharp.Configuration;
-using org.apache.solr.SolrSharp.Core;
 using org.apache.solr.SolrSharp.Query;
 using org.apache.solr.SolrSharp.Query.Parameters;
-using org.apache.solr.SolrSharp.Response;
-using org.apache.solr.SolrSharp.Response.Grouping;
-using org.apache.solr.SolrSharp.Util;
 using Pelvevel.InfoRetrieval;
-using Pelvevel.UniversalSearch;
-using DM2WebLib.GraphEntityDefinition;
-using DM2GraphApi;
 using System.Linq;
 using System.Diagnostics;
 using SolrIRPlugin.Streaming;
@@ -47,6 +39,11 @@ namespace SolrIRPlugin
         /// Debug query flag.
         /// </summary>
         protected bool enableDebugQuery;
+
+        /// <summary>
+        /// Log level of the verbose messages of the subclasses.
+        /// </summary>
+        protected const int dbgLvlVerbose = (int)SolrQuery.DM2SolrQueryConstants.LogLevel.SolrVerbose;
 
         /// <summary>
         /// Engine ID.

@@ -1,29 +1,13 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using Pelvevel.InfoRetrieval.DontSetBit;
-using DM2DNXWebLib;
-using DM2DNXWebLib.Utils;
-using DM2ServicesWrapWS;
 using org.apache.solr.SolrSharp.Configuration.Schema;
-using org.apache.solr.SolrSharp.Query.Filters;
-using org.apache.solr.SolrSharp.Query.Operators;
-using org.apache.solr.SolrSharp.Util;
-using SolrIRPlugin.Constants;
 using SolrIRPlugin.Streaming;
-using Pelvevel.InfoRetrieval.Cloud.Providers;
-using SolrIRPlugin.SolrQuery.CSNetApplication;
-using Pelvevel.InfoRetrieval.Helpers;
 using Pelvevel.InfoRetrieval.Constants;
-using Pelvevel.CISolrIRPlugin.Constants.Solr;
-using CvDotNetCoreSDK.Strings;
 using SolrIRPlugin.SolrQuery;
-using CSDK = CvDotNetCoreSDK;
 using System.Web;
 using IIFF = Pelvevel.InfoRetrieval.Constants.IProfileFields.FileSearchOptions;
 using IIEF = Pelvevel.InfoRetrieval.Constants.IProfileFields.EmailSearchOptions;
-using CommonUtilityFunc = DM2DNXWebLib.Utils.CommonUtilityFunc;
-using Search_ColloidalSearch.Constants;
 
 namespace SolrIRPlugin
 {

@@ -1,6 +1,4 @@
-using CVBulkParser;
 using DM2ContentIndexingMsg;
-using FileContentMsg;
 using IdxMetadataMsg;
 using Newtonsoft.Json;
 using SolrIRPlugin.SolrQuery;

@@ -2,12 +2,8 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
-using Pelvevel.EngUtils.ApplicationLogger;
-using Pelvevel.InfoRetrieval.IndexServer;
 using Pelvevel.Utils;
-using DM2Cstor.DataMgmt;
 using Pelvevel.InfoRetrieval;
-using DM2SolrSDKLib;
 
 namespace SolrIRPlugin
 {

@@ -4,8 +4,6 @@ using System.Linq;
 using Pelvevel.InfoRetrieval;
 using Pelvevel.InfoRetrieval.Constants;
 using DM2ContentIndexingMsg;
-using SolrIRPlugin.Data;
-using SolrIRPlugin.SchemaUtil;
 using SolrIRPlugin.SolrQuery;
 using SolrIRPlugin.SolrResults;
 

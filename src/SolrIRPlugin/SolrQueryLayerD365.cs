@@ -6,7 +6,6 @@ using System.Web;
 using System.Collections.Concurrent;
 using Pelvevel.InfoRetrieval.Constants;
 using DM2ContentIndexingMsg;
-using DM2WebLib.IndexQuery;
 using SolrIRPlugin.SolrQuery;
 using Newtonsoft.Json.Linq;
 

@@ -1,16 +1,12 @@
 using Pelvevel.InfoRetrieval;
-using Pelvevel.InfoRetrieval.Config;
 using Pelvevel.InfoRetrieval.Constants;
 using Pelvevel.InfoRetrieval.Utils;
 using Pelvevel.Utils;
 using CvDotNetCoreStub;
-using DM2DNXWeb;
 using DM2WebLib;
 using Newtonsoft.Json;
 using org.apache.solr.SolrSharp.Configuration;
 using org.apache.solr.SolrSharp.Query;
-using org.apache.solr.SolrSharp.Query.Facets;
-using org.apache.solr.SolrSharp.Query.Filters;
 using org.apache.solr.SolrSharp.Query.Highlights;
 using org.apache.solr.SolrSharp.Results;
 using SolrIRPlugin.SolrQuery;
@@ -1041,7 +1037,7 @@ namespace SolrIRPlugin
                     queryItems = new List<string>();
                     // Active means the PKG_STATUS is ACTIVE and VALID_TO is in a range starting at
                     // NOW.
-                    queryItems.Add(this.BuildRangeQuery("VALID_TO", "NOW"));
+                    queryItems.Add(this.BuildRangeQuery("VALID_TO", "NOW", null));
                     tagValidToEndDateQry = this.BuildQuery(queryItems, QueryOperator.AND);
 
                     queryItems = new List<string>();

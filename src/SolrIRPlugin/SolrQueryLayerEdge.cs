@@ -4,8 +4,6 @@ using System.Xml;
 
 using Pelvevel.Utils;
 using Pelvevel.InfoRetrieval.Constants;
-using Pelvevel.Utils.CvDebug;
-using DM2ContentIndexing;
 using DM2ContentIndexingMsg;
 using SolrIRPlugin.SolrQuery;
 using SolrIRPlugin.SolrResults;

@@ -1,7 +1,7 @@
 using Pelvevel.InfoRetrieval.Constants;
 using DistributedIndexServer.ServeFragment;
 using SolrIRPlugin.SolrQuery;
-using DM2ContentIndexing;
+using SolrIRPlugin.SolrResults;
 using System.Collections.Generic;
 using DM2ContentIndexingMsg;
 

@@ -1,6 +1,5 @@
 using SolrIRPlugin.SolrQuery;
 using DistributedIndexServer.ServeFragment;
-using DM2ContentIndexing;
 
 namespace SolrIRPlugin
 {

@@ -3,9 +3,7 @@ using DistributedIndexServer.ServeFragment;
 using SolrIRPlugin.SolrQuery;
 using System.Collections.Generic;
 using System.Xml;
-using DM2ContentIndexing;
 using DM2ContentIndexingMsg;
-using Pelvevel.Utils.CvDebug;
 
 namespace SolrIRPlugin
 {

@@ -1,14 +1,9 @@
 using System;
 using System.Collections.Generic;
-using Pelvevel.EngUtils.ApplicationLogger;
 using Pelvevel.InfoRetrieval;
 using Pelvevel.InfoRetrieval.Constants;
-using Pelvevel.InfoRetrieval.IndexServer;
 using Pelvevel.Utils;
-using DM2Cstor.DataMgmt;
 using databrowseMsg;
-using DM2SolrSDKLib;
-using DM2Instance;
 
 namespace SolrIRPlugin
 {

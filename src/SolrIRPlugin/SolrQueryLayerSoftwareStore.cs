@@ -3,7 +3,6 @@ using SolrIRPlugin.SolrResults;
 using HandlerTypes = Pelvevel.InfoRetrieval.Constants.HandlerTypes;
 using DM2ContentIndexingMsg;
 using Pelvevel.InfoRetrieval;
-using SolrIRPlugin.SchemaUtil;
 
 namespace SolrIRPlugin
 {

@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Xml;
 using System.Xml.XPath;
-using DM2WebLib.IndexQuery;
 using DM2ContentIndexingMsg;
 using Pelvevel.InfoRetrieval.Constants;
 using SolrIRPlugin.SolrQuery;

@@ -1,6 +1,3 @@
-using DataCoordination.CommServer.Common.Logging;
-using DGTcommunication;
-using InfoRetrievalPluginProxies;
 
 namespace SolrIRPlugin
 {

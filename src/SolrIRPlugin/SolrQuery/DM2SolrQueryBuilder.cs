@@ -6,7 +6,6 @@ using org.apache.solr.SolrSharp.Query;
 using org.apache.solr.SolrSharp.Query.Parameters;
 using Pelvevel.InfoRetrieval.Constants;
 using Pelvevel.Utils;
-using Pelvevel.Logger;
 using System.Text;
 using System.Web;
 using Newtonsoft.Json;

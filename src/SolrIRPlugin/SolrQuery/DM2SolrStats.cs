@@ -198,7 +198,7 @@ namespace SolrIRPlugin.SolrQuery
                             {
                                 // Only "asc" or "Ascending" in any case sorts ascending; any other
                                 // value, null included, sorts descending.
-                                SortOrder sortOrder = (string.Compare(statsFacetReq.SortStyle, "asc", true) == 0 || string.Compare(statsFacetReq.SortStyle, "Ascending", true) == 0) ? SortOrder.asc : SortOrder.desc;
+                                SortOrder sortOrder = (string.Compare(statsFacetReq.SortStyle, "asc", true) == 0 || string.Compare(statsFacetReq.SortStyle, "Ascending", true) == 0) ? SortOrder.Ascending : SortOrder.Descending;
                                 Sort sort = new Sort(statsFacetReq.SortField, sortOrder);
                                 string innerKey = UrlParameterKey(StatsParameter.Facet) + "." + statsFacetReq.FacetField + "." + SOLR_STATS_QUERY_SORTFIELD;
 

@@ -2,7 +2,6 @@ using System;
 using System.Text;           // Encoding
 using System.Xml;
 using XmlManagedMsg;
-using CvDnxManagedLogger;
 using CvDNXMsg;
 using DM2ContentIndexingMsg;
 using SolrIRPlugin.SolrQuery;

@@ -7,7 +7,6 @@ using System.Text;
 using Web = System.Web;
 using Pelvevel.InfoRetrieval;
 using SolrIRPlugin.SolrQuery;
-using SolrIRPlugin.Responses;
 
 namespace SolrIRPlugin.Streaming
 {

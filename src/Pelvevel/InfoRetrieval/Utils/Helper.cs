@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using Pelvevel.InfoRetrieval.Search.Utils;
 using System.Linq;
-using QueryParser;
 using CVInfoRetrievalService.DataContract;
 using System.Security.Cryptography;
 using System.Net.Sockets;

@@ -4,7 +4,6 @@ using System.Xml.Schema;
 using System.CodeDom;
 using System.CodeDom.Compiler;
 using Newtonsoft.Json.Linq;
-using org.apache.solr.SolrSharp.Utils;
 
 namespace org.apache.solr.SolrSharp.Configuration {
     /// <summary>

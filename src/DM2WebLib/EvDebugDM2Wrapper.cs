@@ -1,0 +1,105 @@
+using System;
+using ManagedLogging;
+
+namespace DM2WebLib
+{
+    /// <summary>
+    /// Logger of the plug-in. Each call passes a "Class::Method" tag, a level (lower is more
+    /// important), a string.Format pattern and its arguments. A message is written when its level
+    /// is at or below LogLevel; errors are always written. The default LogLevel 0 writes errors
+    /// only. Lines go to standard error through a ManagedLogger.
+    /// </summary>
+    public class EvDebugDM2Wrapper
+    {
+        /// <summary>
+        /// Level of Error, logErr and logException: always at or below any LogLevel.
+        /// </summary>
+        private const int ErrorLevel = 0;
+
+        /// <summary>
+        /// From this LogLevel on, IsVerbose is true.
+        /// </summary>
+        private const int VerboseLevel = 5;
+
+        private readonly ManagedLogger logger = new ManagedLogger();
+
+        public EvDebugDM2Wrapper()
+        {
+            logger.Initialize("SolrIRPlugin");
+        }
+
+        /// <summary>
+        /// Highest level that is written. 0 (the default) writes errors only.
+        /// </summary>
+        public int LogLevel
+        {
+            get { return logger.LogLevel; }
+            set { logger.LogLevel = value; }
+        }
+
+        /// <summary>
+        /// True when LogLevel is high enough (5 or more) for the detailed messages, so callers can
+        /// skip building expensive log text otherwise.
+        /// </summary>
+        public bool IsVerbose
+        {
+            get { return LogLevel >= VerboseLevel; }
+        }
+
+        /// <summary>
+        /// The configured level (LogLevel).
+        /// </summary>
+        public int GetLogLevel()
+        {
+            return logger.GetLogLevel;
+        }
+
+        /// <summary>
+        /// Writes the message when level is at or below LogLevel.
+        /// </summary>
+        public void DebugLvl(string function, int level, string format, params object[] args)
+        {
+            logger.LogFunction(level, function, 0UL, format, args);
+        }
+
+        /// <summary>
+        /// Same as the int overload, for levels given as uint.
+        /// </summary>
+        public void DebugLvl(string function, uint level, string format, params object[] args)
+        {
+            logger.LogFunction((int)level, function, 0UL, format, args);
+        }
+
+        /// <summary>
+        /// Writes the message with the job id when level is at or below LogLevel.
+        /// </summary>
+        public void DebugLvl(string function, int level, ulong jobId, string format, params object[] args)
+        {
+            logger.LogFunction(level, function, jobId, format, args);
+        }
+
+        /// <summary>
+        /// Writes an error message; always written.
+        /// </summary>
+        public void Error(string function, string format, params object[] args)
+        {
+            logger.LogFunction(ErrorLevel, function, 0UL, format, args);
+        }
+
+        /// <summary>
+        /// Same as Error.
+        /// </summary>
+        public void logErr(string function, string format, params object[] args)
+        {
+            Error(function, format, args);
+        }
+
+        /// <summary>
+        /// Writes the exception with its message, stack and inner exceptions; always written.
+        /// </summary>
+        public void logException(string function, Exception ex)
+        {
+            logger.LogFunction(ErrorLevel, function, 0UL, "Exception: {0}", ex);
+        }
+    }
+}

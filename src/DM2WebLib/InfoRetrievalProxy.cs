@@ -1,0 +1,17 @@
+namespace DM2WebLib
+{
+    /// <summary>
+    /// Holds the log levels that SolrQueryLayer.12.cs imports with "using static".
+    /// </summary>
+    public static class InfoRetrievalProxy
+    {
+        /// <summary>
+        /// Log levels passed as uint to EvDebugDM2Wrapper.DebugLvl; lower is more important.
+        /// </summary>
+        public enum EvDebugLevel : uint
+        {
+            Info = 2,
+            Debug = 10
+        }
+    }
+}

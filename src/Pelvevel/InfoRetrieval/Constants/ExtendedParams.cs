@@ -1,0 +1,62 @@
+namespace Pelvevel.InfoRetrieval.Constants
+{
+    /// <summary>
+    /// Extended search parameters a client can pass to a query layer. The member name is the key
+    /// of the parameter in ExtendedSearchParameters (member.ToString()), so a name must not change.
+    /// </summary>
+    public enum ExtendedParams
+    {
+        ExcludeArchiveFileIds,
+        LogIdentifier,
+        RSSPrevewUrlPrefix,
+        UniqueSortOperator,
+        DisableResponseHeader,
+        GetAdditionalFacetFields,
+        FILTER_TAG_SEARCH,
+        GET_TAG_INFO,
+        IsEnumerable,
+        NoSort,
+        ProjectedSizeReportKey,
+        QueryFacet,
+        QueryFacetFilter,
+        collegeCode,
+        dataTypeKey,
+        enableReplaceFields,
+        excludeFacetFilter,
+        isIndexedMessage,
+        metadataSearch,
+        removePrefix,
+        routingKey,
+        spellCheckKey,
+        transformBody,
+        transformHeaders,
+        customFacets,
+        COMPUTE_FOLDER_SIZE,
+        HighCardinalFields,
+        adminSearch,
+        duplicateFileStats,
+        enableClientFieldMapping,
+        facetfieldsexceptions,
+        noRecordStats,
+        searchEmailData,
+        searchFileData,
+        streamItemsPerBatch,
+        useStreamingAPI,
+        ExstreamQuery,
+        helpingExports,
+        enableStats,
+        transformIntToADTypes,
+        transformIntToYesNo,
+        RESULTCATEGORYDISPLAYORDER,
+        RESULTPLATFORMDISPLAYORDER,
+        SHOWDELETEDPACKAGESONLY,
+        VENDORPRODUCTMAPPING,
+        ExpandQuery,
+        UserTagToSearch,
+        TERM_FAILED_CI,
+        TERM_SKIPPED_CI,
+        TERM_SUCCESSFUL_CI,
+        newvalue,
+        IndexEndUser
+    }
+}
