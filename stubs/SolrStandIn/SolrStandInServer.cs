@@ -567,7 +567,7 @@ namespace SolrStandIn
                 return;
             }
             List<JObject> errors = core.Schema.Edit(Schema.ReadRepeatedKeys(body));
-            ReplyEdit(c, errors, watch);
+            ReplyEdit(c, errors, "errors", watch);
         }
 
         private void ConfigRequest(HttpListenerContext c, Core core, string method, string body, Stopwatch watch)
@@ -591,7 +591,7 @@ namespace SolrStandIn
             {
                 core.Config = work;
             }
-            ReplyEdit(c, errors, watch);
+            ReplyEdit(c, errors, "errorMessages", watch);
         }
 
         /// <summary>
@@ -657,12 +657,15 @@ namespace SolrStandIn
             return null;
         }
 
-        private static void ReplyEdit(HttpListenerContext c, List<JObject> errors, Stopwatch watch)
+        /// <summary>
+        /// Errors are listed under "errors" by the Schema API and under "errorMessages" by the Config API.
+        /// </summary>
+        private static void ReplyEdit(HttpListenerContext c, List<JObject> errors, string errorsKey, Stopwatch watch)
         {
             JObject reply = new JObject { ["responseHeader"] = JsonHeader(errors.Count == 0 ? 0 : 400, watch) };
             if (errors.Count > 0)
             {
-                reply["errors"] = new JArray(errors);
+                reply[errorsKey] = new JArray(errors);
             }
             Reply(c, 200, "application/json", Json(reply));
         }
