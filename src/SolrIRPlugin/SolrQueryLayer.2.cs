@@ -581,7 +581,7 @@ namespace SolrIRPlugin
         {
             // The value goes inside CDATA, so markup in the value does not break the field
             // element.
-            return string.Format("<field name=\"{0}\">{1}</field>", GetDefaultSolrFieldName(field, false), EncodeStringInCDATA(value, replaceXMLControlChars(field)));
+            return string.Format("<field name=\"{0}\">{1}</field>", GetDefaultSolrFieldName(field, false), EncodeStringInCDATA(value, replaceXMLControlChars(GetDefaultSolrFieldName(field, false))));
         }
 
         public string BuildQueryPrefix(string typeValue, List<string> prefixKeys, List<string> prefixValues)
@@ -689,7 +689,7 @@ namespace SolrIRPlugin
                 // CDATA.
                 operationString = string.Format("{0} match=\"{1}\"", operationString, EscapeXMLSpecialCharacters(matchQuery));
             }
-            operationString = string.Format("{0}>{1}</field>", operationString, string.IsNullOrEmpty(value) ? string.Empty : EncodeStringInCDATA(value, replaceXMLControlChars(field)));
+            operationString = string.Format("{0}>{1}</field>", operationString, string.IsNullOrEmpty(value) ? string.Empty : EncodeStringInCDATA(value, replaceXMLControlChars(GetDefaultSolrFieldName(field, false))));
             return operationString;
         }
 

@@ -186,6 +186,12 @@ namespace SolrStandIn
             {
                 XmlBody(c, core, p, body, watch);
             }
+            else if (rest.Contains("pruneversions"))
+            {
+                List<Doc> pruned = new Search(core, p).Matches(null);
+                core.Delete(pruned);
+                ReplyNamedList(c, p, Written(core, p, pruned, watch));
+            }
             else if (p.Get("expr") != null)
             {
                 StreamRequest(c, p.Get("expr"));
@@ -233,6 +239,26 @@ namespace SolrStandIn
             return response;
         }
 
+        /// <summary>
+        /// The reply of a write: the header, updatedRows and, as the result, the unique keys of the documents
+        /// written or deleted (the plug-in reads the row count from either).
+        /// </summary>
+        private static NamedList Written(Core core, RequestParams p, List<Doc> docs, Stopwatch watch)
+        {
+            NamedList response = StatusOnly(p, watch);
+            List<string> ids = docs.Select(core.IdOf).Where(id => id != null).Distinct().ToList();
+            DocList list = new DocList { NumFound = ids.Count };
+            foreach (string id in ids)
+            {
+                NamedList doc = new NamedList();
+                doc.Add(core.Schema.UniqueKey, id);
+                list.Docs.Add(doc);
+            }
+            response.Add("response", list);
+            response.Add("updatedRows", (long)ids.Count);
+            return response;
+        }
+
         #region XML bodies: updates and import
 
         private void XmlBody(HttpListenerContext c, Core core, RequestParams p, string body, Stopwatch watch)
@@ -249,8 +275,9 @@ namespace SolrStandIn
             XmlElement root = xml.DocumentElement;
             if (root.Name == "add" || root.Name == "delete" || root.Name == "commit" || root.Name == "optimize" || root.Name == "rollback" || root.Name == "update")
             {
-                Update(core, p, root);
-                ReplyNamedList(c, p, StatusOnly(p, watch));
+                List<Doc> written = new List<Doc>();
+                Update(core, p, root, written);
+                ReplyNamedList(c, p, Written(core, p, written, watch));
             }
             else
             {
@@ -258,20 +285,20 @@ namespace SolrStandIn
             }
         }
 
-        private void Update(Core core, RequestParams p, XmlElement element)
+        private void Update(Core core, RequestParams p, XmlElement element, List<Doc> written)
         {
             switch (element.Name)
             {
                 case "update":
                     foreach (XmlElement child in element.ChildNodes.OfType<XmlElement>())
                     {
-                        Update(core, p, child);
+                        Update(core, p, child, written);
                     }
                     break;
                 case "add":
                     foreach (XmlElement doc in element.ChildNodes.OfType<XmlElement>().Where(e => e.Name == "doc"))
                     {
-                        AddDoc(core, p, doc);
+                        written.AddRange(AddDoc(core, p, doc));
                     }
                     break;
                 case "delete":
@@ -283,11 +310,14 @@ namespace SolrStandIn
                             if (d != null)
                             {
                                 core.Delete(new[] { d });
+                                written.Add(d);
                             }
                         }
                         else if (child.Name == "query")
                         {
-                            core.Delete(Matching(core, p, child.InnerText));
+                            List<Doc> gone = Matching(core, p, child.InnerText);
+                            core.Delete(gone);
+                            written.AddRange(gone);
                         }
                     }
                     break;
@@ -307,26 +337,28 @@ namespace SolrStandIn
         }
 
         /// <summary>
-        /// One &lt;doc&gt;: a full document, an atomic update of the document with its unique key, or (with a
-        /// &lt;query&gt; child) the same atomic operations on every matching document.
+        /// One &lt;doc&gt;: a full document, an atomic update of the document with its unique key, (with a
+        /// &lt;query&gt; child) the same atomic operations on every matching document, or (with a
+        /// &lt;loopDynamicQuery&gt; child) on every document reached by the recursive query. Returns the documents
+        /// written.
         /// </summary>
-        private void AddDoc(Core core, RequestParams p, XmlElement docElement)
+        private List<Doc> AddDoc(Core core, RequestParams p, XmlElement docElement)
         {
-            if (docElement["loopDynamicQuery"] != null)
-            {
-                throw new SolrException(400, "recursive updates (loopDynamicQuery) are not evaluated by the Solr stand-in");
-            }
             List<XmlElement> fields = docElement.ChildNodes.OfType<XmlElement>().Where(e => e.Name == "field").ToList();
             XmlElement queryElement = docElement["query"];
-            if (queryElement != null)
+            List<Doc> targets = queryElement != null ? Matching(core, p, queryElement.InnerText)
+                : docElement["loopDynamicQuery"] != null ? Recursive(core, p, docElement) : null;
+            if (targets != null)
             {
-                foreach (Doc target in Matching(core, p, queryElement.InnerText))
+                List<Doc> written = new List<Doc>();
+                foreach (Doc target in targets)
                 {
                     Doc copy = CopyOf(target);
                     ApplyAtomic(core, copy, fields);
                     core.Put(copy);
+                    written.Add(copy);
                 }
-                return;
+                return written;
             }
             if (fields.Any(f => f.HasAttribute("update")))
             {
@@ -339,7 +371,7 @@ namespace SolrStandIn
                 }
                 ApplyAtomic(core, doc, fields);
                 core.Put(doc);
-                return;
+                return new List<Doc> { doc };
             }
             Doc full = new Doc();
             foreach (XmlElement f in fields)
@@ -357,6 +389,33 @@ namespace SolrStandIn
                 values.Add(Values.Parse(core.Schema.Resolve(name), f.InnerText));
             }
             core.Put(full);
+            return new List<Doc> { full };
+        }
+
+        /// <summary>
+        /// A recursive update's documents: those matching loopDynamicQuery, then, loop by loop, those whose
+        /// subQueryQField (default parentguid) holds a mainQueryFetchField value (default the unique key) of the
+        /// previous loop's documents and that match loopSubQuery; of all these, the ones matching the
+        /// updateQuery condition (when given).
+        /// </summary>
+        private static List<Doc> Recursive(Core core, RequestParams p, XmlElement docElement)
+        {
+            string fetch = docElement["mainQueryFetchField"]?.InnerText ?? core.Schema.UniqueKey;
+            string sub = docElement["subQueryQField"]?.InnerText ?? "parentguid";
+            string subQuery = docElement["loopSubQuery"]?.InnerText;
+            string condition = (docElement["updateQuery"]?.GetAttribute("condition") ?? "").Trim();
+            List<Doc> frontier = Matching(core, p, docElement["loopDynamicQuery"].InnerText);
+            HashSet<Doc> reached = new HashSet<Doc>(frontier);
+            HashSet<Doc> allowed = string.IsNullOrWhiteSpace(subQuery) ? null : new HashSet<Doc>(Matching(core, p, subQuery));
+            while (frontier.Count > 0)
+            {
+                HashSet<string> keys = new HashSet<string>(frontier.SelectMany(d => d.Get(fetch)).Select(Values.ToText));
+                frontier = core.Docs.Where(d => !reached.Contains(d) && (allowed == null || allowed.Contains(d))
+                    && d.Get(sub).Any(v => keys.Contains(Values.ToText(v)))).ToList();
+                reached.UnionWith(frontier);
+            }
+            HashSet<Doc> chosen = condition.Length == 0 ? reached : new HashSet<Doc>(Matching(core, p, condition));
+            return core.Docs.Where(d => reached.Contains(d) && chosen.Contains(d)).ToList();
         }
 
         private static void ApplyAtomic(Core core, Doc doc, List<XmlElement> fields)
@@ -440,7 +499,7 @@ namespace SolrStandIn
             {
                 RequestParams query = new RequestParams();
                 query.All.Add(new KeyValuePair<string, string>("q", RequestParams.Decode(pairs.Get("q") ?? "*:*")));
-                query.All.AddRange(pairs.All.Where(kv => kv.Key == "fq"));
+                query.All.AddRange(pairs.All.Where(kv => kv.Key == "fq").Select(kv => new KeyValuePair<string, string>(kv.Key, RequestParams.Decode(kv.Value))));
                 HashSet<string> exclude = new HashSet<string>((pairs.Get("excludeFields") ?? "").Split(',').Select(f => f.Trim()).Where(f => f.Length > 0));
                 List<KeyValuePair<string, string>> literals = pairs.All.Where(kv => kv.Key.StartsWith("cvliteral.") && kv.Key != "cvliteral.option.overwrite")
                     .Select(kv => new KeyValuePair<string, string>(kv.Key.Substring("cvliteral.".Length), kv.Value)).ToList();
