@@ -48,6 +48,28 @@ namespace SolrIRPlugin.Tests.WriteJobs
         }
 
         [Fact]
+        public void ExtraParametersAreSentOnlyWhenTheirValuesHold()
+        {
+            IQueryLayer layer = SolrStandInFixture.Connect<SolrQueryLayer>(solr.NewCoreUrl());
+            KeyValuePair<string, string>[] extra =
+            {
+                new KeyValuePair<string, string>("disableQueryLog", "true"),
+                new KeyValuePair<string, string>("datasourceFlag", "0"),
+                new KeyValuePair<string, string>("datasourceName", "mail box"),
+                new KeyValuePair<string, string>("datasourceTypeName", ""),
+                new KeyValuePair<string, string>("enableExactSearch", "yes")
+            };
+
+            CVSearchResp response = layer.InsertDocuments(layer.BuildFinalUpdateQuery(new List<string> { layer.BuildUpdateQuery("CONTENTID", "a") }), extra);
+
+            string sent = response.proccessingInfo.queryString;
+            Assert.Contains("&fm.dsname=mail+box&enableExactSearch=False", sent);
+            Assert.DoesNotContain("fm.ds=", sent);
+            Assert.DoesNotContain("fm.dstypename", sent);
+            Assert.Equal(1, response.proccessingInfo.updatedRows);
+        }
+
+        [Fact]
         public void SubmitTransactionWritesThroughTheEdgeTransactionHandler()
         {
             IQueryLayer layer = SolrStandInFixture.Connect<SolrQueryLayerEdge>(solr.NewCoreUrl());
