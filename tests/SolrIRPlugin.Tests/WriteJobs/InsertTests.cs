@@ -37,6 +37,9 @@ namespace SolrIRPlugin.Tests.WriteJobs
             Assert.Equal(2, inserted.proccessingInfo.totalHits);
             Assert.Contains("fm.ds=3", inserted.proccessingInfo.queryString);
             Assert.Null(single.errList);
+            CVSearchResp keyless = layer.InsertDocuments(layer.BuildFinalUpdateQuery(new List<string> { layer.BuildUpdateQuery("EMAIL_SUBJECT", "no key") }), false, false, 4);
+            Assert.Equal(400, keyless.errList.Single().errorCode);
+            Assert.Null(keyless.proccessingInfo);
             CVSearchResp all = layer.Execute("*:*", 10, 0);
             Assert.Equal("a,b,c", Item.Ids(all));
             Assert.Equal("R&D <draft> ]] report", all.searchResult.resultItem.Single(i => i.documentId == "a").appSpecific.eMail.subject);
