@@ -459,7 +459,7 @@ namespace SolrStandIn
 
         /// <summary>
         /// The import request: the body's name/value pairs (as elements with name/value children or attributes)
-        /// name the source core (remoteSolrs, a core URL or name), q (URL-encoded), fq, cvliteral.&lt;field&gt;,
+        /// name the source core (remoteSolrs, a core URL or name), q and fq (URL-encoded), cvliteral.&lt;field&gt;,
         /// excludeFields, token and operation_type. Matching documents are copied into this core. The reply is a
         /// CvSolrIndexImportState element with importToken, totalDocs, succeededDocs, failedDocs, importJobState and
         /// error{errorCode, errLogMessage} as child elements. operation_type=check answers the state of an earlier
