@@ -44,6 +44,7 @@ namespace Pelvevel.InfoRetrieval
         public ICollection<DataBag> InfoForQueryRefinement
         {
             get { return this.refinementInfo; }
+            set { this.refinementInfo = value == null ? null : new List<DataBag>(value); }
         }
         #endregion
         protected List<DataBag> refinementInfo;

@@ -10,6 +10,7 @@ namespace Pelvevel.InfoRetrieval
     /// ordering and opaque refinement data. It is serialized as a data contract.
     /// </summary>
     [DataContract]
+    [KnownType(typeof(DataGroup))]
     public class IRQueryRefinement
     {
         #region ctor
@@ -150,6 +151,11 @@ namespace Pelvevel.InfoRetrieval
 
         protected HashSet<IRQueryFacet> facets;
         protected DataGroup refinementInfo;
+
+        /// <summary>
+        /// Shallow copy that IRSearchContainer hands to each context, so each has its own EngineID.
+        /// </summary>
+        internal IRQueryRefinement CopyForContext() { return (IRQueryRefinement)MemberwiseClone(); }
 
         #endregion
 

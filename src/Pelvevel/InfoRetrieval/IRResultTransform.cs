@@ -12,6 +12,7 @@ namespace Pelvevel.InfoRetrieval
     /// the ordering that was actually applied.
     /// </summary>
     [DataContract]
+    [KnownType(typeof(DataGroup))]
     public class IRResultTransform
     {
         #region ctor
@@ -34,9 +35,10 @@ namespace Pelvevel.InfoRetrieval
         [DataMember]
         public ICollection<IRResultFacet> Facets
         {
-            // There is no setter, and the constructor does not create the set, so this returns
-            // null until AddFacet or AddFacets has run.
+            // The constructor does not create the set, so this returns null until AddFacet or
+            // AddFacets has run. Setting merges, as for IRQueryRefinement (and lets the facets be read back).
             get { return (ICollection<IRResultFacet>)this.facets; }
+            set { AddFacets(value); }
         }
         public void AddFacets(ICollection<IRResultFacet> paramFacets)
         {

@@ -82,6 +82,7 @@ namespace Pelvevel.InfoRetrieval
         [DataMember]
         public IRQueryRefinement QueryModifications
         {
+            get { return queryModifications; }
             set
             {
                 queryModifications = value;
@@ -121,13 +122,12 @@ namespace Pelvevel.InfoRetrieval
                 //Setting the list of entities at the Container level is invalid.
                 //Set an empty string to not break any REST based consumers
                 queryModifications.EngineID = string.Empty;
-                // Each context gets the same refinement object, and EngineID is rewritten on each
-                // loop, so after the loop every context sees the last context's Identifier.
+                // Each context gets its own copy (sharing the facet set), so each keeps its own EngineID.
                 foreach (var contextInfo in ContextSet)
                 {
                     if (contextInfo != null)
                     {
-                        contextInfo.QueryModifications = queryModifications;
+                        contextInfo.QueryModifications = queryModifications.CopyForContext();
                         contextInfo.QueryModifications.EngineID = contextInfo.Identifier;
                     }
                 }

@@ -25,9 +25,13 @@ namespace Pelvevel.InfoRetrieval
 	[DataContract]
 	public enum OrderingStyle
 	{
+		[EnumMember]
         None,
+		[EnumMember]
         Ascending,
+		[EnumMember]
         Descending,
+		[EnumMember]
         Randomize,
 	};
 

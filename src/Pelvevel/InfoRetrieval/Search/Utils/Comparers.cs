@@ -35,8 +35,8 @@ namespace Pelvevel.InfoRetrieval.Search.Utils
 
     
     /// <summary>
-    /// Same rule as for bins, but ignoring case. Null FriendlyNames on both sides count as a match,
-    /// so two facets with different IDs and Names but no FriendlyName compare equal.
+    /// Same rule as for bins, but ignoring case; a FriendlyName matches only when it is set, so two
+    /// facets with different IDs and Names but no FriendlyName stay apart.
     /// </summary>
     internal class IRQueryFacetComparer : IEqualityComparer<IRQueryFacet>
     {
@@ -51,7 +51,7 @@ namespace Pelvevel.InfoRetrieval.Search.Utils
                 !string.IsNullOrEmpty(rhs.Name))
                 return (string.Compare(lhs.ID, rhs.ID, true) == 0) || 
                     (string.Compare(lhs.Name, rhs.Name, true) == 0) ||
-                    (string.Compare(lhs.FriendlyName, rhs.FriendlyName, true)==0);
+                    (!string.IsNullOrEmpty(lhs.FriendlyName) && string.Compare(lhs.FriendlyName, rhs.FriendlyName, true)==0);
 
             return ret;
         }
@@ -64,7 +64,7 @@ namespace Pelvevel.InfoRetrieval.Search.Utils
     }//QueryFacetComparer
 
     /// <summary>
-    /// Same rule as for query facets, including the match on two null FriendlyNames.
+    /// Same rule as for query facets: a FriendlyName matches only when it is set.
     /// </summary>
     internal class IRResultFacetComparer : IEqualityComparer<IRResultFacet>
     {
@@ -79,7 +79,7 @@ namespace Pelvevel.InfoRetrieval.Search.Utils
                 !string.IsNullOrEmpty(rhs.Name))
                 return (string.Compare(lhs.ID, rhs.ID, true) == 0) || 
                     (string.Compare(lhs.Name, rhs.Name, true) == 0) ||
-                    (string.Compare(lhs.FriendlyName, rhs.FriendlyName,true)==0);
+                    (!string.IsNullOrEmpty(lhs.FriendlyName) && string.Compare(lhs.FriendlyName, rhs.FriendlyName,true)==0);
 
             return ret;
         }
