@@ -46,8 +46,7 @@ namespace Pelvevel.Utils
         public static DateTime UnixTimeToDateTime(int unixTime)
         {
             DateTime unixStart = MinimumUnixTime();
-            // The multiply is done in int before the widening to long, so a product of more than
-            // 2^31 overflows. An input of 215 or more seconds already overflows.
+            // TicksPerSecond is a long, so the multiply is done in long and does not overflow.
             long unixTimeStampInTicks = unixTime * TimeSpan.TicksPerSecond;
             TimeSpan timespan = new TimeSpan(unixTimeStampInTicks);
             DateTime dt = new DateTime(unixStart.Add(timespan).Ticks, DateTimeKind.Utc);

@@ -103,11 +103,13 @@ namespace Pelvevel.Utils
                 if (String.IsNullOrEmpty(ownername) || (ownername.Trim().Length == 0) || (ownername.Contains(cnStr)))
                 {
                     // For a value like "CN=John/O=Org", the segment after the last "CN=" is taken
-                    // up to the next '/', giving "John".
-                    int index = input.LastIndexOf(cnStr, StringComparison.InvariantCultureIgnoreCase);
-                    if ((index > -1) && index < (input.Length - 3))
+                    // up to the next '/', giving "John": from the sender, or from the whole input
+                    // when the sender part is blank.
+                    string cnSource = ownername.Contains(cnStr) ? ownername : input;
+                    int index = cnSource.LastIndexOf(cnStr, StringComparison.InvariantCultureIgnoreCase);
+                    if ((index > -1) && index < (cnSource.Length - 3))
                     {
-                        ownername = input.Substring(index + 3).Split(new[] { @"/" }, StringSplitOptions.RemoveEmptyEntries)[0];
+                        ownername = cnSource.Substring(index + 3).Split(new[] { @"/" }, StringSplitOptions.RemoveEmptyEntries)[0];
                     }
                 }
             }
