@@ -5,6 +5,7 @@ using System.Diagnostics;
 using System.IO;
 using System.Linq;
 using System.Net;
+using System.Net.Sockets;
 using System.Text;
 using System.Threading;
 using System.Threading.Tasks;
@@ -206,9 +207,15 @@ namespace SolrStandIn
 
         /// <summary>
         /// With collection=c1,c2 or shards=host:port/solr/c1,... a search runs over the union of those local cores.
+        /// A shard on another port of a host is contacted first: one that refuses the connection fails the search,
+        /// as Solr reports it.
         /// </summary>
         private Core Union(Core core, RequestParams p)
         {
+            foreach (string shard in (p.Get("shards") ?? "").Split(',').Select(s => s.Trim()).Where(s => s.Length > 0))
+            {
+                CheckShardHost(shard);
+            }
             List<string> names = (p.Get("collection") ?? "").Split(',')
                 .Concat((p.Get("shards") ?? "").Split(',').Select(s => s.Trim().TrimEnd('/').Split('/').Last()))
                 .Select(n => n.Trim()).Where(n => n.Length > 0).Distinct().ToList();
@@ -219,6 +226,29 @@ namespace SolrStandIn
             Core union = new Core(core.Name, core.Schema);
             union.Docs = names.SelectMany(n => GetCore(n).Docs).ToList();
             return union;
+        }
+
+        private void CheckShardHost(string shard)
+        {
+            string hostPort = shard.Substring(shard.IndexOf("://") < 0 ? 0 : shard.IndexOf("://") + 3).Split('/')[0];
+            int colon = hostPort.LastIndexOf(':');
+            int shardPort;
+            if (colon < 0 || !int.TryParse(hostPort.Substring(colon + 1), out shardPort) || shardPort == port)
+            {
+                return;
+            }
+            try
+            {
+                using (TcpClient client = new TcpClient())
+                {
+                    client.Connect(hostPort.Substring(0, colon), shardPort);
+                }
+            }
+            catch (SocketException e) when (e.SocketErrorCode == SocketError.ConnectionRefused)
+            {
+                throw new SolrException(500, "org.apache.solr.client.solrj.SolrServerException: IOException occurred when talking to server at: http://"
+                    + hostPort + "\nCaused by: java.net.ConnectException: Connection refused");
+            }
         }
 
         private static int Ms(Stopwatch watch)

@@ -18,10 +18,11 @@ namespace Pelvevel.InfoRetrieval.Utils
     public static class CVHttpUtility
     {
         /// <summary>
-        /// A timeout is recognised only when the WebException message equals this text, ignoring
-        /// case. A differently worded message falls through to the generic error paths.
+        /// A timeout is recognised only when the WebException message equals this text (the
+        /// runtime's wording, with its full stop), ignoring case. A differently worded message
+        /// falls through to the generic error paths.
         /// </summary>
-        private static string timeoutExceptMsg = "The operation has timed out";//used to check for http timeout
+        private static string timeoutExceptMsg = "The operation has timed out.";//used to check for http timeout
 
         /// <summary>
         /// this function fires a get query and returns the output stream 
@@ -133,8 +134,8 @@ namespace Pelvevel.InfoRetrieval.Utils
             Stream requestStream = null;
             try
             {
-                // Opening the request stream connects to the server, so connect failures and
-                // timeouts surface here before any body is sent.
+                // On this runtime the request stream is buffered: connect failures and timeouts
+                // surface at GetResponse below, where a socket failure is rethrown as is.
                 requestStream = request.GetRequestStream();
             }
             catch (SocketException)//rethrow sockets exceptions as is
@@ -193,6 +194,8 @@ namespace Pelvevel.InfoRetrieval.Utils
                 if (httpWebResponse != null)
                     httpStatusCode = httpWebResponse.StatusCode;
 
+                if (webEx.InnerException?.InnerException is SocketException socketEx)
+                    throw socketEx;
                 //1. if timeout
                 if (webEx.Message.Equals(timeoutExceptMsg, System.StringComparison.CurrentCultureIgnoreCase))
                 {
