@@ -188,10 +188,13 @@ namespace Pelvevel.InfoMgmt
             if (!m_EventLogged)
             {
                 // Writing to the "SearchVault" source can throw if that source is not registered,
-                // and this call does not catch it.
-                EventLog.WriteEntry("SearchVault",
-                    string.Format("Exception thrown : [{0}], Stack Trace: [{1}]", Process.GetCurrentProcess().ProcessName, ex.StackTrace),
-                    EventLogEntryType.Warning);
+                // and this call does not catch it. Without a Windows Event Log the report goes to
+                // standard error, where the logger writes.
+                string report = string.Format("Exception thrown : [{0}], Stack Trace: [{1}]", Process.GetCurrentProcess().ProcessName, ex.StackTrace);
+                if (OperatingSystem.IsWindows())
+                    EventLog.WriteEntry("SearchVault", report, EventLogEntryType.Warning);
+                else
+                    Console.Error.WriteLine(report);
                 m_EventLogged = true;
             }
         }

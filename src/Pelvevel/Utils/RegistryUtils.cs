@@ -15,6 +15,10 @@ namespace Pelvevel.Utils
         {
             string ret = string.Empty;
             RegistryKey CVSubKey = null;
+            if (!OperatingSystem.IsWindows())
+            {
+                return ret; // no registry here: empty, as for a missing value, and nothing printed
+            }
             try
             {
                 string SOFTWARE = "SOFTWARE";
