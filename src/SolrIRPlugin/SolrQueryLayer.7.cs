@@ -106,6 +106,8 @@ namespace SolrIRPlugin
             if (hosts != null)
             {
                 List<string> failedHosts = GetPingFailSolrHosts();
+                // The hosts that fail the ping are kept for Execute to report.
+                pingFailedSolrHosts = new List<string>(failedHosts ?? new List<string>());
                 // When every known host has already failed to ping, no host is tried again and the
                 // call throws at once with the full failed list.
                 if (failedHosts != null && (failedHosts.Count == hosts.Count))
