@@ -188,14 +188,14 @@ namespace SolrIRPlugin
                             bool isSelected;
                             foreach (var parameter in facets[s])
                             {
-                                // The flags are reset for each parameter, so a type that matches
-                                // none of the branches adds nothing, because its query stays
-                                // empty.
+                                // The flags are reset for each parameter, so a null parameter (a
+                                // plain field facet) or a type that matches none of the branches
+                                // adds nothing, because its query stays empty.
                                 isCustom = isSelected = false;
                                 var query = string.Empty;
 
                                 // String parameter type (for Email protocol and title facets)
-                                if (parameter.GetType() == typeof(databrowseMsg.StringParameter))
+                                if (parameter?.GetType() == typeof(databrowseMsg.StringParameter))
                                 {
                                     string stringParameterName = HttpUtility.HtmlDecode(((databrowseMsg.StringParameter)parameter).name);
                                     if (string.IsNullOrEmpty(stringParameterName))
@@ -224,7 +224,7 @@ namespace SolrIRPlugin
                                 }
 
                                 // Range parameter type
-                                if (parameter.GetType() == typeof(databrowseMsg.RangeParameter))
+                                if (parameter?.GetType() == typeof(databrowseMsg.RangeParameter))
                                 {
                                     isCustom = ((databrowseMsg.RangeParameter)parameter).custom;
                                     isSelected = ((databrowseMsg.RangeParameter)parameter).selected;
@@ -257,7 +257,7 @@ namespace SolrIRPlugin
                                 }
 
                                 // Date parameter type
-                                if (parameter.GetType() == typeof(databrowseMsg.DateParameter))
+                                if (parameter?.GetType() == typeof(databrowseMsg.DateParameter))
                                 {
                                     isCustom = ((databrowseMsg.DateParameter)parameter).custom;
                                     isSelected = ((databrowseMsg.DateParameter)parameter).selected;
