@@ -291,6 +291,7 @@ namespace SolrStandIn
                     return GraphQuery(lp, v, ctx);
                 case "geofilt":
                 case "bbox":
+                    return GeoQuery(lp, ctx);
                 case "frange":
                 case "func":
                     throw new SolrException(400, "the Solr stand-in does not evaluate {!" + lp.Type + "} queries");
@@ -322,6 +323,47 @@ namespace SolrStandIn
             }
             List<object> wanted = raw.Select(x => Values.TryParse(def.Kind, x)).Where(x => x != null).ToList();
             return d => d.Get(field).Any(x => wanted.Any(w => Values.Compare(x, w) == 0));
+        }
+
+        /// <summary>
+        /// {!geofilt} (within d km of pt, great-circle) or {!bbox} (inside the box around that circle) on a "lat,lon"
+        /// field; sfield, pt and d come from the local parameters or else from the request.
+        /// </summary>
+        private static Func<Doc, bool> GeoQuery(LocalParams lp, QueryContext ctx)
+        {
+            string field = lp.Get("sfield") ?? ctx.Param("sfield");
+            double[] pt = LatLon(lp.Get("pt") ?? ctx.Param("pt"));
+            double d;
+            if (field == null || pt == null || !double.TryParse(lp.Get("d") ?? ctx.Param("d"), System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture, out d))
+            {
+                throw new SolrException(400, "{!" + lp.Type + "} needs sfield, pt=lat,lon and d");
+            }
+            double dLat = d / 111.195;
+            double dLon = dLat / Math.Max(Math.Cos(pt[0] * Math.PI / 180), 1e-9);
+            Func<double[], bool> inside = lp.Type == "bbox"
+                ? (Func<double[], bool>)(p => Math.Abs(p[0] - pt[0]) <= dLat && Math.Abs(p[1] - pt[1]) <= dLon)
+                : (p => DistanceKm(pt, p) <= d);
+            return doc => doc.Get(field).Select(v => LatLon(Values.ToText(v))).Any(p => p != null && inside(p));
+        }
+
+        private static double[] LatLon(string text)
+        {
+            string[] parts = (text ?? "").Split(',');
+            double lat, lon;
+            System.Globalization.CultureInfo inv = System.Globalization.CultureInfo.InvariantCulture;
+            if (parts.Length == 2 && double.TryParse(parts[0].Trim(), System.Globalization.NumberStyles.Float, inv, out lat)
+                && double.TryParse(parts[1].Trim(), System.Globalization.NumberStyles.Float, inv, out lon))
+            {
+                return new[] { lat, lon };
+            }
+            return null;
+        }
+
+        private static double DistanceKm(double[] a, double[] b)
+        {
+            double rad = Math.PI / 180;
+            double h = Math.Pow(Math.Sin((b[0] - a[0]) * rad / 2), 2) + Math.Cos(a[0] * rad) * Math.Cos(b[0] * rad) * Math.Pow(Math.Sin((b[1] - a[1]) * rad / 2), 2);
+            return 2 * 6371.0087714 * Math.Asin(Math.Min(1, Math.Sqrt(h)));
         }
 
         private static Func<Doc, bool> GraphQuery(LocalParams lp, string v, QueryContext ctx)
@@ -746,6 +788,13 @@ namespace SolrStandIn
         private Func<Doc, bool> RangeOn(string field, string lower, string upper, bool includeLower, bool includeUpper)
         {
             FieldDef def = ctx.Core.Schema.Resolve(field);
+            double[] loPoint = LatLon(lower), hiPoint = LatLon(upper);
+            if (loPoint != null && hiPoint != null)
+            {
+                // A lat,lon box on a location field: [minLat,minLon TO maxLat,maxLon].
+                return d => d.Get(field).Select(v => LatLon(Values.ToText(v))).Any(p => p != null
+                    && p[0] >= loPoint[0] && p[0] <= hiPoint[0] && p[1] >= loPoint[1] && p[1] <= hiPoint[1]);
+            }
             object lo = Bound(def, lower);
             object hi = Bound(def, upper);
             Func<object, bool> inRange = v =>
