@@ -662,9 +662,6 @@ namespace SolrIRPlugin
                             if (skip > 0)
                             {
                                 queryBuilder.AddMultiNodeParameter(hinfo.URL.Substring(skip));
-                                // The partial results setting is applied only when a URL-based
-                                // shard is added.
-                                queryBuilder.IsPartialResultAllowed = IsPartialResultsAllowd;
                             }
                             else
                             {
@@ -674,6 +671,8 @@ namespace SolrIRPlugin
                         }
                     }
                 }
+                // The partial results setting applies to every shard, whichever form its host has.
+                queryBuilder.IsPartialResultAllowed = IsPartialResultsAllowd;
                 logger.DebugLvl("SolrQueryLayer::SetMultiNodeParameters", 5, "Formed the multi-node query successfully");
             }
         }

@@ -214,13 +214,16 @@ namespace SolrStandIn
         /// <summary>
         /// With collection=c1,c2 or shards=host:port/solr/c1,... a search runs over the union of those local cores.
         /// A shard on another port of a host is contacted first: one that refuses the connection fails the search,
-        /// as Solr reports it.
+        /// as Solr reports it, unless shards.tolerant=true asks for the results of the shards that answer.
         /// </summary>
         private Core Union(Core core, RequestParams p)
         {
             foreach (string shard in (p.Get("shards") ?? "").Split(',').Select(s => s.Trim()).Where(s => s.Length > 0))
             {
-                CheckShardHost(shard);
+                if (p.Get("shards.tolerant") != "true")
+                {
+                    CheckShardHost(shard);
+                }
             }
             List<string> names = (p.Get("collection") ?? "").Split(',')
                 .Concat((p.Get("shards") ?? "").Split(',').Select(s => s.Trim().TrimEnd('/').Split('/').Last()))
