@@ -243,7 +243,7 @@ namespace SolrIRPlugin.Streaming.StreamResults
 
         /// <summary>
         /// Returns null when the queue is drained and closed or when reading was cancelled;
-        /// otherwise it blocks until a response is queued. A cancellation while blocked makes Take
+        /// otherwise it blocks until a response is queued. A cancellation while blocked makes TryTake
         /// throw OperationCanceledException to the caller.
         /// </summary>
         public CVSearchResp ReadNext()
@@ -253,7 +253,8 @@ namespace SolrIRPlugin.Streaming.StreamResults
             // responses are still handed out after the reader task finishes.
             if (_cvsearchResp.IsCompleted || _endRead.IsCancellationRequested)
             {
-                if (_cvsearchResp.IsCompleted)
+                // A read error keeps its status and message, so the caller can tell it from the end.
+                if (_cvsearchResp.IsCompleted && _readStatus != ReadStatus.Error)
                 {
                     _readStatus = ReadStatus.Completed;
                     _lastErrorMsg = "End of Stream reached";
@@ -268,7 +269,9 @@ namespace SolrIRPlugin.Streaming.StreamResults
             }
             else
             {
-                searchRespose = _cvsearchResp.Take(_endRead.Token);
+                // TryTake gives false, leaving null, when the reader task completes the queue while
+                // this call waits.
+                _cvsearchResp.TryTake(out searchRespose, Timeout.Infinite, _endRead.Token);
             }
 
             return searchRespose;
@@ -438,7 +441,8 @@ namespace SolrIRPlugin.Streaming.StreamResults
                 this._statsresults.AddRange(finalStats.Values.ToList<DM2SolrStreamStatistics>()); // end of stats transfer 
                 logger.DebugLvl("ProcessResponse", 5, "returning statistics results fields as {0}"
                     , string.Join(",", _statFields.ToArray()));
-                this._statsResultFields = _statFields.ToList();
+                // The layer copies the statistics named by StatsSortField (SUM, MEAN, COUNT, ...).
+                this._statsResultFields = _statFields.Select(f => f.ToUpperInvariant()).ToList();
 
             } // end of - transfer fo stats 
 
