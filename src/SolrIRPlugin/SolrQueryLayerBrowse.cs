@@ -227,10 +227,8 @@ namespace SolrIRPlugin
                                             resultFacetInfo.stringParameter = new List<databrowseMsg.StringParameter>();
                                         }
                                         resultFacetInfo.stringParameter.Add(ksp);
-                                        // The Hashtable accumulates totals per sub-folder. The
-                                        // StringParameter added above still holds only the first
-                                        // count, because the later sums are never written back to
-                                        // it.
+                                        // The Hashtable accumulates totals per sub-folder; each
+                                        // new total is written back to the StringParameter.
                                         groupedFacets.Add(nextSubFolder, (ulong)facetCountList.ElementAt(i).Value);
                                     }
                                     else
@@ -238,6 +236,7 @@ namespace SolrIRPlugin
                                         ulong count = (ulong)groupedFacets[nextSubFolder];
                                         count = count + (ulong)facetCountList.ElementAt(i).Value;
                                         groupedFacets[nextSubFolder] = count;
+                                        resultFacetInfo.stringParameter.First(p => p.name == nextSubFolder).count = (long)count;
                                     }
                                 }
                             }
@@ -472,12 +471,12 @@ namespace SolrIRPlugin
                         }
                         cvFileFolders.Prefix = string.Format("{0}/{1}", rootFolderDepth, rootPath);
 
-                        // The offset and limit are looked up by the Solr field name here, whereas
-                        // the other facets use the client field name.
-                        if (facetsAdditionalInfo.ContainsKey(s))
+                        // The offset and limit are looked up by the client field name, as for
+                        // the other facets.
+                        if (facetsAdditionalInfo.ContainsKey(propName))
                         {
-                            cvFileFolders.Offset = facetsAdditionalInfo[s].offset;
-                            cvFileFolders.Limit = facetsAdditionalInfo[s].count;
+                            cvFileFolders.Offset = facetsAdditionalInfo[propName].offset;
+                            cvFileFolders.Limit = facetsAdditionalInfo[propName].count;
                         }
                         else
                         {
