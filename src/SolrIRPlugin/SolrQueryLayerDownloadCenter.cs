@@ -48,6 +48,7 @@ namespace SolrIRPlugin
         private void SetBoostingFields()
         {
             string boostFieldList = dmConf.GetDownloadCenterBoostParamsFromRegistry();
+            boostingParameterList.Clear();
             if (string.IsNullOrEmpty(boostFieldList))
             {
                 logger.DebugLvl("SolrQueryLayerDownloadCenter::SetBoostingFields", 5, "Setting default boost parameters:[{0}, {1}, {2}]", "packagename", "platform", "productversion");
