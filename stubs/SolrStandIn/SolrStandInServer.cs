@@ -27,6 +27,7 @@ namespace SolrStandIn
         private readonly Dictionary<string, Core> cores = new Dictionary<string, Core>();
         private readonly Dictionary<string, XmlDocument> imports = new Dictionary<string, XmlDocument>();
         private readonly object sync = new object();
+        private readonly List<string> requestLog = new List<string>();
         private Thread loop;
 
         /// <summary>
@@ -53,6 +54,21 @@ namespace SolrStandIn
         public string BaseUrl
         {
             get { return string.Format("http://127.0.0.1:{0}/solr", port); }
+        }
+
+        /// <summary>
+        /// The request log, as Solr writes it: one entry per request, its path and its parameters (query string and
+        /// form body, decoded), e.g. "/solr/core1/cvupdate?commit=true&amp;wt=xml".
+        /// </summary>
+        public List<string> RequestLog
+        {
+            get
+            {
+                lock (sync)
+                {
+                    return new List<string>(requestLog);
+                }
+            }
         }
 
         /// <summary>
@@ -137,6 +153,7 @@ namespace SolrStandIn
                 json = p.Get("wt") == "json";
                 lock (sync)
                 {
+                    requestLog.Add(path + "?" + string.Join("&", p.All.Select(kv => kv.Key + "=" + kv.Value)));
                     Route(c, p, path, body, contentType, watch);
                 }
             }
