@@ -30,7 +30,7 @@ namespace SolrIRPlugin.Tests.LayersA
             layer.AddFacet("PKG_STATUS", null, 0, 0);
             layer.GroupingParameter = new Dictionary<string, string> { { "GROUP_RESULTS_BY", "PKG_ID" }, { "GROUP_LIMIT", "10" } };
 
-            CVDownloadCenterResp response = (CVDownloadCenterResp)layer.Execute(SearchType.DataCrawler, "*:*", 10, 0);
+            CVDownloadCenterResp response = (CVDownloadCenterResp)layer.Execute(SearchType.DataCrawler, "agent", 10, 0);
 
             DCPackage agent = response.searchResult.packages.Single(p => p.packageId == 1);
             Assert.Equal("Backup Agent", agent.name);
@@ -52,7 +52,7 @@ namespace SolrIRPlugin.Tests.LayersA
             // The empty status value is skipped; the selected "deleted" one keeps expired and deleted packages only.
             layer.AddFacet("PKG_STATUS", new StringParameter { name = "" });
             layer.AddFacet("PKG_STATUS", new StringParameter { name = "2", selected = true });
-            CVDownloadCenterResp response = (CVDownloadCenterResp)layer.Execute(SearchType.DataCrawler, "*:*", 10, 0);
+            CVDownloadCenterResp response = (CVDownloadCenterResp)layer.Execute(SearchType.DataCrawler, "agent", 10, 0);
 
             Assert.Equal(new[] { "21", "31" }, response.searchResult.packages.SelectMany(p => p.platforms).Select(p => p.location.Substring(5)).OrderBy(l => l));
             Assert.True(response.facetResults.facetResult.Single(f => f.name == "PKG_STATUS").stringParameter.Single().selected);
