@@ -1082,8 +1082,8 @@ namespace SolrIRPlugin
                         bool isSelected = false;
                         string packageStatusQuery = string.Empty;
                         // Only StringParameter entries are read. An exact type match is required,
-                        // so subclasses are skipped.
-                        if (facet.GetType() == typeof(databrowseMsg.StringParameter))
+                        // so subclasses and a null entry (a plain status facet) are skipped.
+                        if (facet?.GetType() == typeof(databrowseMsg.StringParameter))
                         {
                             clientFieldName = ((databrowseMsg.StringParameter)facet).name;
                             if (!string.IsNullOrEmpty(clientFieldName))

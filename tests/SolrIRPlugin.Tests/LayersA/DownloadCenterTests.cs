@@ -27,7 +27,7 @@ namespace SolrIRPlugin.Tests.LayersA
         public void DataCrawlerReturnsPackagesWithTheirPlatformsAndStatusCounts()
         {
             IQueryLayer layer = Connect<SolrQueryLayerDownloadCenter>();
-            layer.AddFacet("PKG_STATUS", null, 0, 0);
+            layer.AddFacet("PKG_STATUS", null);
             layer.GroupingParameter = new Dictionary<string, string> { { "GROUP_RESULTS_BY", "PKG_ID" }, { "GROUP_LIMIT", "10" } };
 
             CVDownloadCenterResp response = (CVDownloadCenterResp)layer.Execute(SearchType.DataCrawler, "agent", 10, 0);
