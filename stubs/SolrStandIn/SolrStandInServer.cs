@@ -28,6 +28,7 @@ namespace SolrStandIn
         private readonly Dictionary<string, XmlDocument> imports = new Dictionary<string, XmlDocument>();
         private readonly object sync = new object();
         private Thread loop;
+        private NamedList cursorReply;
 
         /// <summary>
         /// A server for a port; the schema file defaults to conf/schema.json beside the stand-in's assembly.
@@ -249,8 +250,11 @@ namespace SolrStandIn
             XmlElement root = xml.DocumentElement;
             if (root.Name == "add" || root.Name == "delete" || root.Name == "commit" || root.Name == "optimize" || root.Name == "rollback" || root.Name == "update")
             {
+                cursorReply = null;
                 Update(core, p, root);
-                ReplyNamedList(c, p, StatusOnly(p, watch));
+                NamedList reply = StatusOnly(p, watch);
+                reply.AddRange(cursorReply ?? new NamedList());
+                ReplyNamedList(c, p, reply);
             }
             else
             {
@@ -307,6 +311,24 @@ namespace SolrStandIn
         }
 
         /// <summary>
+        /// Cursor-paged update by query (cursorMark, updateRows): the matches after the cursorMark ("*" = from the
+        /// start) in unique key order, at most updateRows of them (all when 0). The reply gets updatedRows and
+        /// nextCursorMark, the last key updated, or the cursorMark again when none is left (Solr's end signal).
+        /// </summary>
+        private List<Doc> CursorPage(Core core, RequestParams p, List<Doc> matches)
+        {
+            string mark = p.Get("cursorMark");
+            int rows;
+            int.TryParse(p.Get("updateRows"), out rows);
+            List<Doc> page = matches.Where(d => mark == "*" || string.CompareOrdinal(core.IdOf(d), mark) > 0)
+                .OrderBy(d => core.IdOf(d), StringComparer.Ordinal).Take(rows > 0 ? rows : int.MaxValue).ToList();
+            cursorReply = new NamedList();
+            cursorReply.Add("updatedRows", (long)page.Count);
+            cursorReply.Add("nextCursorMark", page.Count > 0 ? core.IdOf(page.Last()) : mark);
+            return page;
+        }
+
+        /// <summary>
         /// One &lt;doc&gt;: a full document, an atomic update of the document with its unique key, or (with a
         /// &lt;query&gt; child) the same atomic operations on every matching document.
         /// </summary>
@@ -320,7 +342,8 @@ namespace SolrStandIn
             XmlElement queryElement = docElement["query"];
             if (queryElement != null)
             {
-                foreach (Doc target in Matching(core, p, queryElement.InnerText))
+                List<Doc> targets = Matching(core, p, queryElement.InnerText);
+                foreach (Doc target in p.Get("cursorMark") == null ? targets : CursorPage(core, p, targets))
                 {
                     Doc copy = CopyOf(target);
                     ApplyAtomic(core, copy, fields);
