@@ -129,12 +129,12 @@ namespace SolrIRPlugin
         /// <param name="queryBuilder"></param>
         protected override void SetSearchParameters(DM2SolrQueryBuilder queryBuilder)
         {
-            // Explicit sorts turn off score sorting before the base class builds its parameters.
+            base.SetSearchParameters(queryBuilder);
+            // Explicit sorts, added by the base class from SortFields, turn off score sorting.
             if (queryBuilder.Sorts != null && queryBuilder.Sorts.Length > 0)
             {
                 queryBuilder.DisableSortByScore = true;
             }
-            base.SetSearchParameters(queryBuilder);
             if (ExtendedSearchParameters.ContainsKey(ExtendedParams.ExpandQuery.ToString()))
             {
                 // Only an explicit "False" entry (false.ToString()) turns expansion off. An absent

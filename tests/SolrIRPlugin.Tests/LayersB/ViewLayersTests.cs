@@ -125,6 +125,21 @@ namespace SolrIRPlugin.Tests.LayersB
         }
 
         [Fact]
+        public void ReviewSetSortsOnlyOnTheCallersFields()
+        {
+            IQueryLayer layer = Layers.Open<SolrQueryLayerRSOLR>(solr.NewCoreUrl());
+            Docs.Add(layer, Layers.Doc("CONTENTID", "s1", "SIZEINKB", "5"), Layers.Doc("CONTENTID", "s2", "SIZEINKB", "9"));
+            CVSearchResp byScore = layer.Execute(layer.BuildQuery("CONTENTID", "*"), 10, 0);
+            layer.SortFields = new Dictionary<string, int> { { "SIZEINKB", 1 } };
+
+            CVSearchResp bySize = layer.Execute(layer.BuildQuery("CONTENTID", "*"), 10, 0);
+
+            Assert.Contains("sort=score+desc", byScore.rawQuery);
+            Assert.Contains("sort=szkb+desc&", bySize.rawQuery);
+            Assert.Equal(new[] { "s2", "s1" }, bySize.searchResult.resultItem.Select(i => i.documentId));
+        }
+
+        [Fact]
         public void AnalyticsCountsUnselectedFacetValuesWithoutNarrowingTheHits()
         {
             IQueryLayer layer = Layers.Open<SolrQueryLayerAnalytics>(solr.NewCoreUrl());
