@@ -29,6 +29,7 @@ namespace SolrStandIn
         private readonly object sync = new object();
         private Thread loop;
         private NamedList cursorReply;
+        private bool searchUpdate;
 
         /// <summary>
         /// A server for a port; the schema file defaults to conf/schema.json beside the stand-in's assembly.
@@ -185,6 +186,7 @@ namespace SolrStandIn
             }
             else if (contentType.Contains("xml") && !string.IsNullOrWhiteSpace(body))
             {
+                searchUpdate = rest.Contains("searchupdate");
                 XmlBody(c, core, p, body, watch);
             }
             else if (p.Get("expr") != null)
@@ -311,20 +313,24 @@ namespace SolrStandIn
         }
 
         /// <summary>
-        /// Cursor-paged update by query (cursorMark, updateRows): the matches after the cursorMark ("*" = from the
-        /// start) in unique key order, at most updateRows of them (all when 0). The reply gets updatedRows and
-        /// nextCursorMark, the last key updated, or the cursorMark again when none is left (Solr's end signal).
+        /// Cursor-paged update by query on the search-and-update handler (path searchupdate): the matches after the
+        /// cursorMark ("*" or none = from the start) in unique key order, at most updateRows of them (all when 0).
+        /// The reply gets updatedRows and, given a cursorMark, nextCursorMark: the last key updated, or the
+        /// cursorMark again when none is left (Solr's end signal).
         /// </summary>
         private List<Doc> CursorPage(Core core, RequestParams p, List<Doc> matches)
         {
             string mark = p.Get("cursorMark");
             int rows;
             int.TryParse(p.Get("updateRows"), out rows);
-            List<Doc> page = matches.Where(d => mark == "*" || string.CompareOrdinal(core.IdOf(d), mark) > 0)
+            List<Doc> page = matches.Where(d => mark == null || mark == "*" || string.CompareOrdinal(core.IdOf(d), mark) > 0)
                 .OrderBy(d => core.IdOf(d), StringComparer.Ordinal).Take(rows > 0 ? rows : int.MaxValue).ToList();
             cursorReply = new NamedList();
             cursorReply.Add("updatedRows", (long)page.Count);
-            cursorReply.Add("nextCursorMark", page.Count > 0 ? core.IdOf(page.Last()) : mark);
+            if (mark != null)
+            {
+                cursorReply.Add("nextCursorMark", page.Count > 0 ? core.IdOf(page.Last()) : mark);
+            }
             return page;
         }
 
@@ -343,7 +349,7 @@ namespace SolrStandIn
             if (queryElement != null)
             {
                 List<Doc> targets = Matching(core, p, queryElement.InnerText);
-                foreach (Doc target in p.Get("cursorMark") == null ? targets : CursorPage(core, p, targets))
+                foreach (Doc target in searchUpdate ? CursorPage(core, p, targets) : targets)
                 {
                     Doc copy = CopyOf(target);
                     ApplyAtomic(core, copy, fields);
