@@ -30,6 +30,8 @@ namespace SolrStandIn
         private readonly object sync = new object();
         private readonly List<string> requestLog = new List<string>();
         private Thread loop;
+        private NamedList cursorReply;
+        private bool searchUpdate;
 
         /// <summary>
         /// A server for a port; the schema file defaults to conf/schema.json beside the stand-in's assembly.
@@ -202,6 +204,7 @@ namespace SolrStandIn
             }
             else if (contentType.Contains("xml") && !string.IsNullOrWhiteSpace(body))
             {
+                searchUpdate = rest.Contains("searchupdate");
                 XmlBody(c, core, p, body, watch);
             }
             else if (rest.Contains("pruneversions"))
@@ -325,9 +328,12 @@ namespace SolrStandIn
             XmlElement root = xml.DocumentElement;
             if (root.Name == "add" || root.Name == "delete" || root.Name == "commit" || root.Name == "optimize" || root.Name == "rollback" || root.Name == "update")
             {
+                cursorReply = null;
                 List<Doc> written = new List<Doc>();
                 Update(core, p, root, written);
-                ReplyNamedList(c, p, Written(core, p, written, watch));
+                NamedList reply = Written(core, p, written, watch);
+                reply.AddRange(cursorReply ?? new NamedList());
+                ReplyNamedList(c, p, reply);
             }
             else
             {
@@ -387,6 +393,27 @@ namespace SolrStandIn
         }
 
         /// <summary>
+        /// Cursor-paged update by query on the search-and-update handler (path searchupdate): the matches after the
+        /// cursorMark ("*" or none = from the start) in unique key order, at most updateRows of them (all when 0).
+        /// Given a cursorMark, the reply gets nextCursorMark: the last key updated, or the cursorMark again when none
+        /// is left (Solr's end signal).
+        /// </summary>
+        private List<Doc> CursorPage(Core core, RequestParams p, List<Doc> matches)
+        {
+            string mark = p.Get("cursorMark");
+            int rows;
+            int.TryParse(p.Get("updateRows"), out rows);
+            List<Doc> page = matches.Where(d => mark == null || mark == "*" || string.CompareOrdinal(core.IdOf(d), mark) > 0)
+                .OrderBy(d => core.IdOf(d), StringComparer.Ordinal).Take(rows > 0 ? rows : int.MaxValue).ToList();
+            cursorReply = new NamedList();
+            if (mark != null)
+            {
+                cursorReply.Add("nextCursorMark", page.Count > 0 ? core.IdOf(page.Last()) : mark);
+            }
+            return page;
+        }
+
+        /// <summary>
         /// One &lt;doc&gt;: a full document, an atomic update of the document with its unique key, (with a
         /// &lt;query&gt; child) the same atomic operations on every matching document, or (with a
         /// &lt;loopDynamicQuery&gt; child) on every document reached by the recursive query. Returns the documents
@@ -401,7 +428,7 @@ namespace SolrStandIn
             if (targets != null)
             {
                 List<Doc> written = new List<Doc>();
-                foreach (Doc target in targets)
+                foreach (Doc target in searchUpdate ? CursorPage(core, p, targets) : targets)
                 {
                     Doc copy = CopyOf(target);
                     ApplyAtomic(core, copy, fields);
