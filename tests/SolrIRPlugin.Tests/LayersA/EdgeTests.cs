@@ -1,7 +1,5 @@
 using System.Collections.Generic;
 using System.Linq;
-using System.Net;
-using System.Net.Sockets;
 using DM2ContentIndexingMsg;
 using Pelvevel.InfoRetrieval;
 using SolrIRPlugin.Tests.Support;
@@ -52,11 +50,7 @@ namespace SolrIRPlugin.Tests.LayersA
         [Fact]
         public void EachLayerSendsItsWritesToItsOwnHandlerWithItsExtraParameters()
         {
-            TcpListener probe = new TcpListener(IPAddress.Loopback, 0);
-            probe.Start();
-            int port = ((IPEndPoint)probe.LocalEndpoint).Port;
-            probe.Stop();
-            using (SolrStandInServer server = new SolrStandInServer(port))
+            using (SolrStandInServer server = new SolrStandInServer(SolrStandInFixture.FreePort()))
             {
                 server.Start();
                 // Insert, delete, update, prune versions, transaction; an invalid handler goes to select.

@@ -50,7 +50,7 @@ namespace SolrIRPlugin.Tests.PelvevelHelpers
         public void RefusalsTimeoutsAndServerErrorsMapToTheirExceptions()
         {
             string core = solr.NewCoreUrl();
-            string down = "127.0.0.1:" + FreePort() + "/solr/gone";
+            string down = "127.0.0.1:" + SolrStandInFixture.FreePort() + "/solr/gone";
             SocketException viaShard = Assert.Throws<SocketException>(() => CVHttpUtility.GetXmlDocumentFromGet(core + "/select", null, 5000, "q=*:*&shards=" + down));
             Assert.Equal(SocketError.ConnectionRefused, viaShard.SocketErrorCode);
             SocketException viaPost = Assert.Throws<SocketException>(() => CVHttpUtility.GetHttpWebResponseFromPost("http://" + down + "/select", "q=*:*", 5000));
@@ -71,15 +71,6 @@ namespace SolrIRPlugin.Tests.PelvevelHelpers
 
             Exception refusedGet = Assert.Throws<Exception>(() => CVHttpUtility.GetHttpWebResponseFromGet("http://" + down + "/select", 5000));
             Assert.EndsWith("while accessing url:[http://" + down + "/select]", refusedGet.Message);
-        }
-
-        private static int FreePort()
-        {
-            TcpListener probe = new TcpListener(IPAddress.Loopback, 0);
-            probe.Start();
-            int port = ((IPEndPoint)probe.LocalEndpoint).Port;
-            probe.Stop();
-            return port;
         }
     }
 }

@@ -1,8 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
-using System.Net;
-using System.Net.Sockets;
 using DM2ContentIndexingMsg;
 using Newtonsoft.Json.Linq;
 using Pelvevel.InfoRetrieval;
@@ -35,7 +33,7 @@ namespace SolrIRPlugin.Tests.SearchJobs
             File.WriteAllText(schemaPath, file.ToString());
             try
             {
-                using (SolrStandInServer other = new SolrStandInServer(FreePort(), schemaPath))
+                using (SolrStandInServer other = new SolrStandInServer(SolrStandInFixture.FreePort(), schemaPath))
                 {
                     other.Start();
                     IQueryLayer layer = new SolrQueryLayer();
@@ -56,7 +54,7 @@ namespace SolrIRPlugin.Tests.SearchJobs
         [Fact]
         public void AnUnreachableHostFailsInitializeUnlessPartialResultsAreAllowed()
         {
-            HostInfo down = new HostInfo { Host = "localhost", Port = (uint)FreePort(), Context = "solr/down" };
+            HostInfo down = new HostInfo { Host = "localhost", Port = (uint)SolrStandInFixture.FreePort(), Context = "solr/down" };
 
             SearchServerException error = Assert.Throws<SearchServerException>(
                 () => new SolrQueryLayer { IsPartialResultsAllowd = false }.Initialize(new List<HostInfo> { down }));
@@ -72,15 +70,6 @@ namespace SolrIRPlugin.Tests.SearchJobs
             Error pingFailed = Assert.Single(response.errList);
             Assert.Equal((int)Pelvevel.InfoRetrieval.Constants.ErrorConstants.InterConstants.PingFailedForSolrHost, pingFailed.errorCode);
             Assert.Equal("LOCALHOST", pingFailed.errLogMessage);
-        }
-
-        private static int FreePort()
-        {
-            TcpListener probe = new TcpListener(IPAddress.Loopback, 0);
-            probe.Start();
-            int port = ((IPEndPoint)probe.LocalEndpoint).Port;
-            probe.Stop();
-            return port;
         }
     }
 }

@@ -20,12 +20,21 @@ namespace SolrIRPlugin.Tests.Support
 
         public SolrStandInFixture()
         {
-            TcpListener probe = new TcpListener(IPAddress.Loopback, 0);
-            probe.Start();
-            Port = ((IPEndPoint)probe.LocalEndpoint).Port;
-            probe.Stop();
+            Port = FreePort();
             server = new SolrStandInServer(Port);
             server.Start();
+        }
+
+        /// <summary>
+        /// A loopback port nothing listens on.
+        /// </summary>
+        public static int FreePort()
+        {
+            TcpListener probe = new TcpListener(IPAddress.Loopback, 0);
+            probe.Start();
+            int port = ((IPEndPoint)probe.LocalEndpoint).Port;
+            probe.Stop();
+            return port;
         }
 
         public int Port { get; }
