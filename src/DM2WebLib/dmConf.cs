@@ -95,15 +95,10 @@ namespace DM2WebLib
         }
 
         /// <summary>
-        /// The registry value, or empty without a registry. RegistryUtils prints a stack trace on
-        /// every failure, so it is not called where no registry exists.
+        /// The registry value, or empty without a registry.
         /// </summary>
         private static string ReadRegistry(string key)
         {
-            if (!OperatingSystem.IsWindows())
-            {
-                return string.Empty;
-            }
             return RegistryUtils.readRegistry(RegistryInstance, RegistrySection, key);
         }
     }
