@@ -6,18 +6,18 @@ namespace DM2WebLib
     /// <summary>
     /// Logger of the plug-in. Each call passes a "Class::Method" tag, a level (lower is more
     /// important), a string.Format pattern and its arguments. A message is written when its level
-    /// is at or below LogLevel; errors are always written. The default LogLevel 0 writes errors
+    /// is at or below the logger's level (ManagedLogger.LogLevel); errors are always written. The default 0 writes errors
     /// only. Lines go to standard error through a ManagedLogger.
     /// </summary>
     public class EvDebugDM2Wrapper
     {
         /// <summary>
-        /// Level of Error, logErr and logException: always at or below any LogLevel.
+        /// Level of Error and logException: always at or below any level.
         /// </summary>
         private const int ErrorLevel = 0;
 
         /// <summary>
-        /// From this LogLevel on, IsVerbose is true.
+        /// From this level on, IsVerbose is true.
         /// </summary>
         private const int VerboseLevel = 5;
 
@@ -29,25 +29,16 @@ namespace DM2WebLib
         }
 
         /// <summary>
-        /// Highest level that is written. 0 (the default) writes errors only.
-        /// </summary>
-        public int LogLevel
-        {
-            get { return logger.LogLevel; }
-            set { logger.LogLevel = value; }
-        }
-
-        /// <summary>
-        /// True when LogLevel is high enough (5 or more) for the detailed messages, so callers can
+        /// True when the level is high enough (5 or more) for the detailed messages, so callers can
         /// skip building expensive log text otherwise.
         /// </summary>
         public bool IsVerbose
         {
-            get { return LogLevel >= VerboseLevel; }
+            get { return GetLogLevel() >= VerboseLevel; }
         }
 
         /// <summary>
-        /// The configured level (LogLevel).
+        /// The configured level: the highest level that is written.
         /// </summary>
         public int GetLogLevel()
         {
@@ -55,7 +46,7 @@ namespace DM2WebLib
         }
 
         /// <summary>
-        /// Writes the message when level is at or below LogLevel.
+        /// Writes the message when level is at or below the logger's level.
         /// </summary>
         public void DebugLvl(string function, int level, string format, params object[] args)
         {
@@ -71,7 +62,7 @@ namespace DM2WebLib
         }
 
         /// <summary>
-        /// Writes the message with the job id when level is at or below LogLevel.
+        /// Writes the message with the job id when level is at or below the logger's level.
         /// </summary>
         public void DebugLvl(string function, int level, ulong jobId, string format, params object[] args)
         {
@@ -84,14 +75,6 @@ namespace DM2WebLib
         public void Error(string function, string format, params object[] args)
         {
             logger.LogFunction(ErrorLevel, function, 0UL, format, args);
-        }
-
-        /// <summary>
-        /// Same as Error.
-        /// </summary>
-        public void logErr(string function, string format, params object[] args)
-        {
-            Error(function, format, args);
         }
 
         /// <summary>

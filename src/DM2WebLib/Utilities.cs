@@ -8,7 +8,7 @@ namespace DM2WebLib
         /// <summary>
         /// Application type of the items of the SharePoint agent.
         /// </summary>
-        public const int SharePointAppType = 78;
+        private const int SharePointAppType = 78;
 
         /// <summary>
         /// True when the items of this application type come from the SharePoint agent, whose URLs

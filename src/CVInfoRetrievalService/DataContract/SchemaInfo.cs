@@ -1,4 +1,3 @@
-using System.Collections.Generic;
 using System.Runtime.Serialization;
 
 namespace CVInfoRetrievalService.DataContract
@@ -8,22 +7,13 @@ namespace CVInfoRetrievalService.DataContract
     /// (the operation type of each entry is NONE).
     /// </summary>
     [DataContract]
-    public class SchemaInfo
+    public class SchemaInfo : SchemaRequestWrapper
     {
         [DataMember]
         public string uniqueKey { get; set; }
 
         [DataMember]
         public string defaultSearchField { get; set; }
-
-        [DataMember]
-        public List<FieldRequestWrapper> fieldObjects { get; set; }
-
-        [DataMember]
-        public List<FieldRequestWrapper> dynamicFieldObjects { get; set; }
-
-        [DataMember]
-        public List<CopyFieldRequestWrapper> copyFieldObjects { get; set; }
     }
 
     /// <summary>
@@ -31,12 +21,7 @@ namespace CVInfoRetrievalService.DataContract
     /// request (the operation type of each entry is NONE).
     /// </summary>
     [DataContract]
-    public class ConfigInfo
+    public class ConfigInfo : ConfigRequestWrapper
     {
-        [DataMember]
-        public List<ComponentRequestWrapper> componentRequest { get; set; }
-
-        [DataMember]
-        public List<PropertyRequestWrapper> propertiesRequest { get; set; }
     }
 }

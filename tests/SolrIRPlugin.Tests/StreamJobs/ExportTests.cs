@@ -43,7 +43,7 @@ namespace SolrIRPlugin.Tests.StreamJobs
                 exportName = "mails",
                 convertFields = new Dictionary<string, ValueConverter.ValueConverterInput>
                 {
-                    { "CLIENTID", new ValueConverter.ValueConverterInput { convert = ValueConverter.MapValue, valueMap = new Dictionary<string, string> { { "3", "Sales" } } } }
+                    { "CLIENTID", new ValueConverter.ValueConverterInput { convert = (value, input) => value == "3" ? "Sales" : value } }
                 }
             };
             input.reportWriter = new ReportWriter(input);
