@@ -6,8 +6,8 @@ namespace DM2WebLib
     /// <summary>
     /// Logger of the plug-in. Each call passes a "Class::Method" tag, a level (lower is more
     /// important), a string.Format pattern and its arguments. A message is written when its level
-    /// is at or below the logger's level (ManagedLogger.LogLevel); errors are always written. The default 0 writes errors
-    /// only. Lines go to standard error through a ManagedLogger.
+    /// is at or below the logger's level (ManagedLogger.LogLevel); errors are always written. The default 1 writes errors
+    /// and level-1 messages only. Lines go to standard error through a ManagedLogger.
     /// </summary>
     public class EvDebugDM2Wrapper
     {

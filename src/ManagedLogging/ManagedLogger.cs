@@ -4,9 +4,9 @@ namespace ManagedLogging
 {
     /// <summary>
     /// Log sink that writes one line per message to standard error. A message is written only when
-    /// its level is at or below LogLevel; lower levels are more important. The default LogLevel 0
-    /// lets only level-0 (error) messages through, so the log stays quiet unless the level is
-    /// raised.
+    /// its level is at or below LogLevel; lower levels are more important. The default LogLevel 1
+    /// lets only level-1 (error) messages and below through, so the log stays quiet unless the
+    /// level is raised.
     /// </summary>
     public class ManagedLogger
     {
@@ -26,9 +26,9 @@ namespace ManagedLogging
         public string LoggerApplicationName { get; set; }
 
         /// <summary>
-        /// Highest message level that is written. 0 writes errors only.
+        /// Highest message level that is written. The default 1 writes errors only.
         /// </summary>
-        public int LogLevel { get; set; }
+        public int LogLevel { get; set; } = 1;
 
         /// <summary>
         /// The configured level (same as LogLevel).

@@ -102,7 +102,7 @@ namespace SolrIRPlugin
         private Dictionary<string, string> _statAliasNames = new Dictionary<string, string>();
         private List<Type> allowedExportTypes = new List<Type>()
         {
-            typeof(bool), typeof(string), typeof(Int16), typeof(Int32), typeof(float), typeof(double), typeof(DateTime),
+            typeof(bool), typeof(string), typeof(Int16), typeof(Int32), typeof(Int64), typeof(float), typeof(double), typeof(DateTime),
         };
         /// <summary>
         /// Maps a suggestion facet field to the field used when querying on it.

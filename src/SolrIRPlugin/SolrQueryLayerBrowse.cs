@@ -444,7 +444,7 @@ namespace SolrIRPlugin
                                     facetParam.name = facetParam.name.Trim('/');
                                     // Depth is the number of separators plus one, measured after
                                     // trimming slashes. This matches the "depth/path" form of the
-                                    // indexed values, so for "a/b" the prefix is "2/a/b". With no
+                                    // indexed values, so for "a/b" the prefix is "2/a/b/". With no
                                     // folder selected the prefix is "0/".
                                     rootFolderDepth = facetParam.name.Count(f => f == '/') + 1;
                                 }
@@ -463,6 +463,9 @@ namespace SolrIRPlugin
                                     rootPath = rootPath.Replace("\\", "/");
                                 }
 
+                                // The separator after the path keeps sibling folders that share
+                                // its start (a/bc beside a/b) out of the prefix.
+                                rootPath += "/";
                             }
                         }
                         if (level == 0)

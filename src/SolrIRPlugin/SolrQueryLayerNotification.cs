@@ -24,9 +24,8 @@ namespace SolrIRPlugin
                 DM2SolrQueryBuilder queryBuilder = new DM2SolrQueryBuilder(this.solrSearcher, queryString, this.queryFilters);
                 this.SetMultiNodeParameters(queryBuilder);
 
-                // Default facets on apid, clid and entity_id group the notifications by
-                // application, client and entity.
-                this.AddDefaultFacetRequests(queryBuilder);
+                // SetFacetQuery asks for the default facets on apid, clid and entity_id, which group
+                // the notifications by application, client and entity.
                 this.SetFacetQuery(queryBuilder);
 
                 this.SetPagingParameters(queryBuilder, pagesize, offset);

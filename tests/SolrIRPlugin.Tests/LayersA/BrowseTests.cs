@@ -56,7 +56,7 @@ namespace SolrIRPlugin.Tests.LayersA
         }
 
         /// <summary>
-        /// A layer with files under C:\a (one directly in it), one under C:\d, one under D:\ and mails in a mailbox's
+        /// A layer with files under C:\a (one directly in it), one under C:\d, one under its sibling C:\ab, one under D:\ and mails in a mailbox's
         /// folders; each file carries the depth-prefixed levels of its folder path, as the indexer writes them.
         /// </summary>
         private IQueryLayer Connect()
@@ -66,6 +66,7 @@ namespace SolrIRPlugin.Tests.LayersA
             Add(layer, "2", "C:\\a\\b", "0/C:", "1/C:/a", "2/C:/a/b");
             Add(layer, "3", "C:\\a\\c\\x", "0/C:", "1/C:/a", "2/C:/a/c", "3/C:/a/c/x");
             Add(layer, "4", "C:\\d", "0/C:", "1/C:/d");
+            Add(layer, "6", "C:\\ab\\z", "0/C:", "1/C:/ab", "2/C:/ab/z");
             Add(layer, "5", "D:\\e", "0/D:", "1/D:/e");
             Docs.Add(layer,
                 new Dictionary<string, string> { { "CONTENTID", "m1" }, { "FOLDER_PATH", "mbx\\Inbox\\a" } },

@@ -94,8 +94,8 @@ namespace SolrIRPlugin.Tests.LayersB
             DM2SolrSearchResults results = Assert.IsType<DM2SolrSearchResults>(layer.Execute(SearchType.ResultCount, layer.BuildQuery("CONTENTID", "*"), 10, 0));
 
             Assert.Equal(3, results.TotalResults);
-            Dictionary<string, string> counts = results.SolrFacetResults.GroupBy(f => f.Name)
-                .ToDictionary(g => g.Key, g => string.Join(",", g.First().Facets.Select(kv => kv.Key + "=" + kv.Value).OrderBy(s => s)));
+            Dictionary<string, string> counts = results.SolrFacetResults
+                .ToDictionary(f => f.Name, f => string.Join(",", f.Facets.Select(kv => kv.Key + "=" + kv.Value).OrderBy(s => s)));
             Assert.Equal("1=2,4=1", counts["apid"]);
             Assert.Equal("2=1,3=2", counts["clid"]);
             Assert.Equal("e1=2", counts["entity_id"]);

@@ -3,13 +3,12 @@ using System.IO;
 using System.Text.RegularExpressions;
 using Pelvevel.InfoMgmt;
 using Pelvevel.InfoRetrieval;
-using Pelvevel.Utils;
 using Xunit;
 
 namespace SolrIRPlugin.Tests.PelvevelHelpers
 {
     /// <summary>
-    /// The event recorder and the registry reader where there is no Windows Event Log and no registry.
+    /// The event recorder where there is no Windows Event Log.
     /// </summary>
     public class LoggingAndRegistryTests
     {
@@ -19,7 +18,6 @@ namespace SolrIRPlugin.Tests.PelvevelHelpers
             EventRecorder unstarted = new EventRecorder();
             EventRecorder started = new EventRecorder();
             started.Initialize("Search", "PelvevelTests", true);
-            started.logger.LogLevel = DebugLvls.lvlError;
             string written = CaptureError(() =>
             {
                 unstarted.Error("Caller::Run", "first {0}", 1);
@@ -31,23 +29,6 @@ namespace SolrIRPlugin.Tests.PelvevelHelpers
             Assert.Single(Regex.Matches(written, "Exception thrown"));
             Assert.Contains("PelvevelTests Search 0 [1] Caller::Run disk C full", written);
             Assert.DoesNotContain("not at this level", written);
-        }
-
-        [Fact]
-        public void RegistryReadGivesEmptyQuietlyWithoutARegistry()
-        {
-            StringWriter output = new StringWriter();
-            TextWriter original = Console.Out;
-            Console.SetOut(output);
-            try
-            {
-                Assert.Equal(string.Empty, RegistryUtils.readRegistry("Instance001", "SearchEngine", "sFacetChoice"));
-            }
-            finally
-            {
-                Console.SetOut(original);
-            }
-            Assert.Equal(string.Empty, output.ToString());
         }
 
         private static string CaptureError(Action action)

@@ -145,13 +145,13 @@ namespace SolrIRPlugin.Tests.StreamJobs
             IStreamLayer stream = layer.CreateStream(StreamDecoratorTypes.SELECT)
                 .AddStream(layer.CreateStream(StreamExpressionTypes.SEARCH)
                     .BuildStream("QUERY", StreamDocs.Query(layer))
-                    .BuildStream("FIELD_LIST", new List<string> { "CONTENTID", "CLIENTID" })
+                    .BuildStream("FIELD_LIST", new List<string> { "CONTENTID", "SIZEINKB", "CLIENTID" })
                     .BuildStream("SORT", new Dictionary<string, int> { { "CONTENTID", 1 } }))
-                .BuildStream("FIELD_LIST", new List<string> { "CONTENTID", "CLIENTID" });
+                .BuildStream("FIELD_LIST", new List<string> { "CONTENTID", "SIZEINKB", "CLIENTID" });
 
             using (Stream report = layer.ExportStream(stream, Input(CVExportSearchType.CVPivotSearchExport, false, null)))
             {
-                Assert.Equal("CONTENTID,CLIENTID\r\nd,2\r\nc,Sales\r\nb,Sales\r\na,2\r\n", new StreamReader(report).ReadToEnd());
+                Assert.Equal("CONTENTID,SIZEINKB,CLIENTID\r\nd,40,2\r\nc,7,Sales\r\nb,15,Sales\r\na,120,2\r\n", new StreamReader(report).ReadToEnd());
             }
         }
     }
