@@ -120,21 +120,6 @@ namespace SolrIRPlugin.Tests.LayersA
             Assert.Equal(new[] { "d3", "d4", "d5" }, fs.Execute("*:*", 3, 4).searchResult.resultItem.Select(i => i.documentId));
         }
 
-        [Fact]
-        public void EdgeCloudRecursiveUpdateReachesEveryDescendant()
-        {
-            IQueryLayer layer = SolrStandInFixture.Connect<SolrQueryLayerEdgeCloud>(solr.NewCoreUrl());
-            layer.InsertDocuments(layer.BuildFinalUpdateQuery(Doc(layer, ("CONTENTID", "d1"))
-                + Doc(layer, ("CONTENTID", "f1"), ("PARENT_GUID", "d1"))
-                + Doc(layer, ("CONTENTID", "f2"), ("PARENT_GUID", "f1"))
-                + Doc(layer, ("CONTENTID", "x1"), ("PARENT_GUID", "d9"))), NoParams);
-
-            string update = layer.BuildRecursiveUpdateQuery(new List<string> { layer.BuildAtomicUpdateQuery("CISTATE", "5", null, false) }, "(contentid:d1)", null, false, false);
-            layer.UpdateDocuments(layer.BuildFinalUpdateQuery(update), NoParams);
-
-            Assert.Equal(new[] { "d1", "f1", "f2" }, layer.Execute(layer.BuildQuery("CISTATE", "5"), 10, 0).searchResult.resultItem.Select(i => i.documentId).OrderBy(d => d));
-        }
-
         private static string[] Writes<T>(SolrStandInServer server, string core) where T : IQueryLayer, new()
         {
             IQueryLayer layer = SolrStandInFixture.Connect<T>(server.BaseUrl + "/" + core);

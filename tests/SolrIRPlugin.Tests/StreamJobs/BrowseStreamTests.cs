@@ -14,7 +14,7 @@ namespace SolrIRPlugin.Tests.StreamJobs
 {
     /// <summary>
     /// J15 through IQueryLayer: a browse and a search with useStreamingAPI run as streaming
-    /// expressions; the reader gives the tuples back as CVSearchResp batches (issue 9).
+    /// expressions; the reader gives the tuples back as CVSearchResp batches.
     /// </summary>
     [Collection("solr")]
     public class BrowseStreamTests

@@ -183,8 +183,8 @@ namespace Pelvevel.InfoRetrieval.Utils
             HttpWebResponse httpWebResponse = null;
             try
             {
-                // Same mapping as the GET path, except the url is not appended. With no response,
-                // the WebException message is used alone.
+                // As the GET path maps it, except the url is not appended and a refused connection is
+                // rethrown as its SocketException. With no response, the WebException message is used alone.
                 httpWebResponse = (HttpWebResponse)request.GetResponse();
             }
             catch (WebException webEx)
