@@ -48,12 +48,14 @@ namespace SolrStandIn
         public Schema Schema;
 
         /// <summary>
-        /// This core's config object, as served by GET {core}/config.
+        /// This core's config object, as served by GET {core}/config. The highlighter's markup of a default
+        /// config follows userProps, so a user property of the same name comes first to a reader.
         /// </summary>
         public JObject Config = new JObject
         {
             ["props"] = new JObject(),
-            ["userProps"] = new JObject()
+            ["userProps"] = new JObject(),
+            ["highlighting"] = new JObject { ["hl.simple.pre"] = "<em>", ["hl.simple.post"] = "</em>" }
         };
 
         /// <summary>

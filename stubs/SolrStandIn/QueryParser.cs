@@ -53,6 +53,11 @@ namespace SolrStandIn
         /// The {!collapse} filters met while parsing; they apply after every other filter.
         /// </summary>
         public List<CollapseSpec> Collapses = new List<CollapseSpec>();
+
+        /// <summary>
+        /// The text terms met while parsing, by field, for highlighting; null collects none.
+        /// </summary>
+        public Dictionary<string, HashSet<string>> Terms;
     }
 
     /// <summary>
@@ -292,9 +297,6 @@ namespace SolrStandIn
                 case "geofilt":
                 case "bbox":
                     return GeoQuery(lp, ctx);
-                case "frange":
-                case "func":
-                    throw new SolrException(400, "the Solr stand-in does not evaluate {!" + lp.Type + "} queries");
             }
             if (string.IsNullOrWhiteSpace(v))
             {
@@ -564,10 +566,6 @@ namespace SolrStandIn
                 if (End)
                 {
                     throw Error();
-                }
-                if (name == "_query_" && s[pos] == '"')
-                {
-                    return Parse(ReadQuoted(), ctx);
                 }
                 if (name == "_val_")
                 {
@@ -873,6 +871,15 @@ namespace SolrStandIn
                     if (wanted.Count == 0)
                     {
                         return d => false;
+                    }
+                    if (ctx.Terms != null)
+                    {
+                        HashSet<string> terms;
+                        if (!ctx.Terms.TryGetValue(field, out terms))
+                        {
+                            ctx.Terms[field] = terms = new HashSet<string>();
+                        }
+                        terms.UnionWith(wanted);
                     }
                     return d => d.Get(field).Any(v => ContainsRun(Values.Tokenize(Values.ToText(v)), wanted));
                 case FieldKind.Str:

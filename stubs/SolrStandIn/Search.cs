@@ -3,12 +3,13 @@ using System;
 using System.Collections.Generic;
 using System.Globalization;
 using System.Linq;
+using System.Text.RegularExpressions;
 
 namespace SolrStandIn
 {
     /// <summary>
     /// One search request against a core: q, fq/cvfq with tags, collapse, sort, paging, fl, grouping, classic
-    /// facets and stats, and JSON facets. Builds the reply as a NamedList.
+    /// facets and stats, JSON facets and highlighting. Builds the reply as a NamedList.
     /// </summary>
     public class Search
     {
@@ -24,6 +25,7 @@ namespace SolrStandIn
         private readonly Func<Doc, bool> query;
         private readonly List<Filter> filters = new List<Filter>();
         private readonly Dictionary<string, List<Doc>> matchCache = new Dictionary<string, List<Doc>>();
+        private readonly Dictionary<string, HashSet<string>> queryTerms = new Dictionary<string, HashSet<string>>();
 
         /// <summary>
         /// Parses q, every fq and every cvfq of the request.
@@ -33,7 +35,9 @@ namespace SolrStandIn
             this.core = core;
             this.p = p;
             ctx = NewContext(core, p);
+            ctx.Terms = queryTerms;
             query = QueryParser.Parse(p.Get("q"), ctx);
+            ctx.Terms = null;
             foreach (string fq in p.GetAll("fq").Concat(p.GetAll("cvfq")).Where(f => !string.IsNullOrWhiteSpace(f)))
             {
                 LocalParams lp = QueryParser.SplitLocalParams(fq);
@@ -174,8 +178,13 @@ namespace SolrStandIn
             else
             {
                 DocList list = new DocList { NumFound = docs.Count, Start = start };
-                list.Docs.AddRange(sorted.Skip(start).Take(Math.Max(rows, 0)).Select(fl.Render));
+                List<Doc> page = sorted.Skip(start).Take(Math.Max(rows, 0)).ToList();
+                list.Docs.AddRange(page.Select(fl.Render));
                 response.Add("response", list);
+                if (p.Bool("hl"))
+                {
+                    response.Add("highlighting", Highlighting(page));
+                }
             }
             if (p.Bool("facet"))
             {
@@ -191,6 +200,39 @@ namespace SolrStandIn
                 response.Add("facets", new JsonFacets(this, core, ctx).Run(jsonFacets, docs));
             }
             return response;
+        }
+
+        /// <summary>
+        /// hl: per document (by unique key), per hl.fl field that holds a term of q, the field's values with each
+        /// such term wrapped in the field's hl.simple.pre and hl.simple.post (&lt;em&gt; and &lt;/em&gt; by default).
+        /// </summary>
+        private NamedList Highlighting(List<Doc> page)
+        {
+            NamedList highlighting = new NamedList();
+            string[] fields = (p.Get("hl.fl") ?? "").Split(new[] { ',', ' ' }, StringSplitOptions.RemoveEmptyEntries);
+            foreach (Doc d in page)
+            {
+                NamedList byField = new NamedList();
+                foreach (string field in fields)
+                {
+                    HashSet<string> terms;
+                    if (!queryTerms.TryGetValue(field, out terms))
+                    {
+                        continue;
+                    }
+                    string pre = p.Field(field, "hl.simple.pre") ?? "<em>";
+                    string post = p.Field(field, "hl.simple.post") ?? "</em>";
+                    List<object> fragments = d.Get(field).Select(Values.ToText).Where(v => Values.Tokenize(v).Any(terms.Contains))
+                        .Select(v => (object)Regex.Replace(v, @"[\p{L}\p{Nd}_]+", m => terms.Contains(m.Value.ToLowerInvariant()) ? pre + m.Value + post : m.Value))
+                        .ToList();
+                    if (fragments.Count > 0)
+                    {
+                        byField.Add(field, fragments);
+                    }
+                }
+                highlighting.Add(Values.ToText(d.Get(core.Schema.UniqueKey).FirstOrDefault()), byField);
+            }
+            return highlighting;
         }
 
         /// <summary>
@@ -295,7 +337,7 @@ namespace SolrStandIn
             foreach (string ff in p.GetAll("facet.field"))
             {
                 LocalParams lp = QueryParser.SplitLocalParams(ff);
-                fields.Add(lp.Get("key") ?? lp.Rest, FieldFacet(lp.Rest.Trim(), Base(lp)));
+                fields.Add(lp.Get("key") ?? lp.Rest, FieldFacet(lp.Rest.Trim(), Base(lp), lp.Get("terms")));
             }
             counts.Add("facet_fields", fields);
 
@@ -317,12 +359,13 @@ namespace SolrStandIn
                 ranges.Add(lp.Get("key") ?? lp.Rest, RangeFacet(lp.Rest.Trim(), Base(lp), "facet.range"));
             }
             counts.Add("facet_ranges", ranges);
-            counts.Add("facet_intervals", new NamedList());
-            counts.Add("facet_heatmaps", new NamedList());
             return counts;
         }
 
-        private NamedList FieldFacet(string field, List<Doc> docs)
+        /// <summary>
+        /// The counts of a field's values; with {!terms=a,b} (listed) only those terms are counted.
+        /// </summary>
+        private NamedList FieldFacet(string field, List<Doc> docs, string listed)
         {
             FieldDef def = core.Schema.Resolve(field);
             int limit = RequestParams.ToInt(p.Field(field, "facet.limit"), 100);
@@ -356,7 +399,11 @@ namespace SolrStandIn
             {
                 counts = groupsPerValue.ToDictionary(kv => kv.Key, kv => kv.Value.Count);
             }
-            if (mincount <= 0)
+            if (listed != null)
+            {
+                counts = listed.Split(',').Select(t => t.Trim()).Distinct().ToDictionary(t => t, t => counts.TryGetValue(t, out int c) ? c : 0);
+            }
+            else if (mincount <= 0)
             {
                 // As in Solr, with mincount 0 every value indexed in the core is listed, unmatched ones with 0.
                 foreach (string v in core.Docs.SelectMany(d => FacetValues(d, def)))

@@ -9,7 +9,7 @@ namespace SolrStandIn.Streaming
 {
     /// <summary>
     /// Evaluates the stream functions the plug-in builds (src/SolrIRPlugin/Streaming): search, facet, stats, select,
-    /// sort, merge, having, top, rollup, fetch, innerJoin, reduce and cvdiff. Every function reads its whole input
+    /// sort, merge, having, top, rollup, fetch, innerJoin, reduce, cvdiff and gatherNodes. Every function reads its whole input
     /// and returns its tuples in order.
     /// </summary>
     internal static class StreamFunctions
@@ -55,6 +55,8 @@ namespace SolrStandIn.Streaming
                     return Reduce(node, source);
                 case "cvdiff":
                     return CvDiff(node, source);
+                case "gathernodes":
+                    return GatherNodes(node, source);
                 default:
                     throw new NotSupportedException("Stream function " + node.Name + " is not supported");
             }
@@ -444,6 +446,76 @@ namespace SolrStandIn.Streaming
                 throw new InvalidOperationException("cvdiff needs both id and compare fields");
             }
             return OneStream(node, source).Where(t => Values.Key(t.Get(id)) != Values.Key(t.Get(compare))).ToList();
+        }
+
+        /// <summary>
+        /// gatherNodes(coll, walk="v1,v2->f1", gather="f2", scatter, trackTraversal, maxDocFreq, fq*): one tuple
+        /// {node, collection, field, level} per distinct f2 value (level 1, in first-seen order) of the documents that
+        /// match every fq and whose f1 holds a walk value; a walk value is not gathered again. A walk value held by more
+        /// than maxDocFreq documents of the core is not walked. scatter "branches" adds the walk values first (level 0,
+        /// field "node", as Solr names literal roots); "leaves" (the default) keeps the gathered nodes. trackTraversal
+        /// adds "ancestors": the walk values that led to the node (none for a walk value).
+        /// </summary>
+        private static List<StreamTuple> GatherNodes(ExprNode node, IStreamSource source)
+        {
+            string collection = Collection(node);
+            string gather = Required(node, "gather");
+            string[] walk = Required(node, "walk").Split("->");
+            string walkField = walk[1].Trim();
+            List<string> roots = Split(walk[0]).Distinct().ToList();
+            List<string> scatter = Split(node.Param("scatter") ?? "leaves").Select(s => s.ToLowerInvariant()).ToList();
+            bool track = string.Equals(node.Param("trackTraversal"), "true", StringComparison.OrdinalIgnoreCase);
+            int maxDocFreq = Int(node.Param("maxDocFreq"), -1, "maxDocFreq");
+
+            HashSet<string> walked = new HashSet<string>(roots);
+            if (maxDocFreq > -1)
+            {
+                List<string> held = Query(source, collection, null, new List<string>()).SelectMany(d => Texts(d, walkField).Distinct()).ToList();
+                walked.RemoveWhere(r => held.Count(v => v == r) > maxDocFreq);
+            }
+            OrderedDictionary<string, List<string>> leaves = new OrderedDictionary<string, List<string>>();
+            foreach (StreamTuple doc in Query(source, collection, null, node.Params("fq")))
+            {
+                List<string> from = Texts(doc, walkField).Where(walked.Contains).Distinct().ToList();
+                if (from.Count == 0)
+                {
+                    continue;
+                }
+                foreach (string value in Texts(doc, gather).Where(v => !roots.Contains(v)))
+                {
+                    if (!leaves.TryGetValue(value, out List<string> ancestors))
+                    {
+                        leaves.Add(value, ancestors = new List<string>());
+                    }
+                    ancestors.AddRange(from.Where(a => !ancestors.Contains(a)).ToList());
+                }
+            }
+
+            List<StreamTuple> tuples = new List<StreamTuple>();
+            if (scatter.Contains("branches"))
+            {
+                tuples.AddRange(roots.Select(r => NodeTuple(r, collection, "node", 0, track ? new List<string>() : null)));
+            }
+            if (scatter.Contains("leaves"))
+            {
+                tuples.AddRange(leaves.Select(l => NodeTuple(l.Key, collection, gather, 1, track ? l.Value : null)));
+            }
+            return tuples;
+        }
+
+        private static IEnumerable<string> Texts(StreamTuple doc, string field)
+        {
+            return Values.Each(doc.Get(field)).Select(Values.Text);
+        }
+
+        private static StreamTuple NodeTuple(string value, string collection, string field, long level, List<string> ancestors)
+        {
+            StreamTuple tuple = new StreamTuple { ["node"] = value, ["collection"] = collection, ["field"] = field, ["level"] = level };
+            if (ancestors != null)
+            {
+                tuple["ancestors"] = ancestors.Cast<object>().ToList();
+            }
+            return tuple;
         }
 
         private static IEnumerable<List<StreamTuple>> Runs(List<StreamTuple> input, List<string> fields)

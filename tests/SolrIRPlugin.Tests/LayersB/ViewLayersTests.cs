@@ -109,7 +109,8 @@ namespace SolrIRPlugin.Tests.LayersB
             string first = layer.BuildUpdateQuery(new List<string> { layer.BuildUpdateQuery("CONTENTID", "s1"), layer.BuildUpdateQuery("tagHistory", "tagged by Ann"),
                 layer.BuildUpdateQuery("tagHistory", "untagged by Bob"), layer.BuildUpdateQuery("tagGuid", "g1") });
             string second = layer.BuildUpdateQuery(new List<string> { layer.BuildUpdateQuery("CONTENTID", "s2"), layer.BuildUpdateQuery("tagGuid", "g2") });
-            layer.InsertDocuments(layer.BuildFinalUpdateQuery(first + second), null);
+            string third = layer.BuildUpdateQuery(new List<string> { layer.BuildUpdateQuery("CONTENTID", "s3"), layer.BuildUpdateQuery("tagGuid", "g3") });
+            layer.InsertDocuments(layer.BuildFinalUpdateQuery(first + second + third), null);
             layer.Commit();
 
             CVSearchResp untagged = layer.Execute(layer.BuildQuery("CONTENTID", "*"), 10, 0);
@@ -120,7 +121,7 @@ namespace SolrIRPlugin.Tests.LayersB
             NameValueMap history = untagged.searchResult.resultItem.Single(i => i.documentId == "s1").customProperties.nameValues.Single(nv => nv.name == "TAGHISTORY");
             Assert.Equal(new[] { "tagged by Ann", "untagged by Bob" }, history.values);
             Assert.DoesNotContain(untagged.facetResults.facetResult, f => f.name == "TAGGUID");
-            Assert.Equal(new[] { "g1", "g2" }, tagged.facetResults.facetResult.Single(f => f.name == "TAGGUID").stringParameter.Select(p => p.name).OrderBy(n => n));
+            Assert.Equal(new[] { "g1:1", "g2:1" }, tagged.facetResults.facetResult.Single(f => f.name == "TAGGUID").stringParameter.Select(p => p.name + ":" + p.count).OrderBy(n => n));
             Assert.Contains("expandquery=false", tagged.rawQuery);
         }
 

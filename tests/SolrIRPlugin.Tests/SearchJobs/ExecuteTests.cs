@@ -8,7 +8,8 @@ using Xunit;
 namespace SolrIRPlugin.Tests.SearchJobs
 {
     /// <summary>
-    /// J6: a search through IQueryLayer.Execute returns the matching documents with their mapped properties.
+    /// J6: a search through IQueryLayer.Execute returns the matching documents with their mapped properties,
+    /// highlighted when asked.
     /// </summary>
     [Collection("solr")]
     public class ExecuteTests
@@ -36,6 +37,20 @@ namespace SolrIRPlugin.Tests.SearchJobs
             Assert.Equal("Quarterly report", quarterly.appSpecific.eMail.subject);
             Assert.Equal(120, quarterly.sizeKB);
             Assert.Equal(2, quarterly.clientId);
+        }
+
+        [Fact]
+        public void HighlightingMarksTheQueryTermsInTheHtmlFieldsOnly()
+        {
+            IQueryLayer layer = SearchDocs.Connect(solr);
+            layer.EnableHighlighting = true;
+            GResultItem highlighted = layer.Execute(layer.BuildQuery("EMAIL_SUBJECT", "report"), 10, 0).searchResult.resultItem.Single(i => i.documentId == "a");
+            layer.EnableHighlighting = false;
+            GResultItem plain = layer.Execute(layer.BuildQuery("EMAIL_SUBJECT", "report"), 10, 0).searchResult.resultItem.Single(i => i.documentId == "a");
+
+            Assert.Equal("Quarterly <em>report</em>", highlighted.appSpecific.eMail.subjectHTML);
+            Assert.Equal("Quarterly report", highlighted.appSpecific.eMail.subject);
+            Assert.Equal("Quarterly report", plain.appSpecific.eMail.subjectHTML);
         }
     }
 }

@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 using DM2ContentIndexingMsg;
 using Pelvevel.InfoRetrieval;
+using SolrIRPlugin.Streaming;
 using SolrIRPlugin.Streaming.StreamResults;
 using SolrIRPlugin.Tests.Support;
 using Xunit;
@@ -11,7 +12,8 @@ namespace SolrIRPlugin.Tests.StreamJobs
 {
     /// <summary>
     /// J15 through IStreamLayer: streams created by CreateStream, built with BuildStream and
-    /// AddStream, run by ExecuteStream and read back as CVSearchResp batches.
+    /// AddStream, run by ExecuteStream and read back as CVSearchResp batches; a gatherNodes (GRAPH)
+    /// stream walks from client ids to the content ids of their matching documents.
     /// </summary>
     [Collection("solr")]
     public class StreamLayerTests
@@ -117,6 +119,29 @@ namespace SolrIRPlugin.Tests.StreamJobs
             Assert.Null(reader.ReadNext());
             Assert.False(reader.EndOfStream);
             Assert.Contains("cvdiff needs both id and compare fields", reader.LastErrorMsg);
+        }
+
+        [Fact]
+        public void GatherNodesGivesTheWalkValuesAndTheNodesTheyReach()
+        {
+            SolrQueryLayer layer = StreamDocs.Connect(solr);
+            layer.StreamingReturnType = StreamReturnType.CVSEARCH_RESPONSE_READER;
+            GraphStream graph = (GraphStream)layer.CreateStream(StreamExpressionTypes.GRAPH);
+            graph.WalkField = "clid";
+            graph.WalkValues = new List<string> { "2", "4" };
+            graph.Gather = "contentid";
+            graph.FilterQueryString = new List<string> { StreamDocs.Query(layer) };
+            graph.EmitRoot = true;
+            graph.TrackTraversal = true;
+
+            List<CVSearchResp> batches = StreamDocs.ReadAll(graph.ExecuteStream());
+
+            // Client 2 holds a and d; client 4 holds only e, which the filter "report" leaves out.
+            IEnumerable<string> nodes = batches.Where(b => b.searchResult?.resultItem != null)
+                .SelectMany(b => b.searchResult.resultItem)
+                .Select(i => i.customProperties.nameValues.ToDictionary(n => n.name, n => n.values == null ? n.value : string.Join("|", n.values)))
+                .Select(t => t["node"] + "@" + t["level"] + " " + t["field"] + " from " + t.GetValueOrDefault("ancestors"));
+            Assert.Equal(new[] { "2@0 node from ", "4@0 node from ", "a@1 contentid from 2", "d@1 contentid from 2" }, nodes.OrderBy(n => n));
         }
     }
 }

@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.Linq;
 using System.Net;
 using System.Net.Http;
 using System.Xml;
@@ -73,7 +74,7 @@ namespace org.apache.solr.SolrSharp.Results
             string url = queryBuilder.SOLR_SEARCH;
             string reply = SolrSearcher.PostRequest(url, queryBuilder.QueryUrl, queryBuilder.Body, queryBuilder.BodyFormat, queryBuilder.TimeoutInMS, out status);
             _xmlresults = SolrSearcher.ReadXmlReply(url, status, reply);
-            ReadReply();
+            ReadReply(queryBuilder.SolrSearcher?.SolrSchema?.UniqueKey);
         }
 
         #region Properties
@@ -178,28 +179,14 @@ namespace org.apache.solr.SolrSharp.Results
         /// </summary>
         public abstract void InitFacetResults(XmlNode facetCountsNode);
 
-        private void ReadReply()
+        /// <summary>
+        /// Reads the reply. Each field of a document that the highlighting section holds for the
+        /// document's uniqueKey value gets its fragments, joined by spaces, as an hlVal attribute.
+        /// </summary>
+        private void ReadReply(string uniqueKey)
         {
             Status = ReadInt(_xmlresults, XPATH_STATUS);
             _qtime = ReadInt(_xmlresults, XPATH_QTIME);
-
-            XmlNode result = SolrSearcher.GetXmlNode(_xmlresults, XPATH_RESULT);
-            if (result != null)
-            {
-                long.TryParse(result.Attributes["numFound"]?.Value, out _totalresults);
-                int.TryParse(result.Attributes["start"]?.Value, out _startat);
-                foreach (XmlNode doc in result.SelectNodes("doc"))
-                {
-                    _searchrecords.Add(InitSearchRecord(doc));
-                }
-            }
-            _rows = _searchrecords.Count;
-
-            XmlNode facetCounts = SolrSearcher.GetXmlNode(_xmlresults, XPATH_FACET_COUNTS);
-            if (facetCounts != null)
-            {
-                InitFacetResults(facetCounts);
-            }
 
             XmlNodeList highlighting = SolrSearcher.GetXmlNodes(_xmlresults, XPATH_HIGHLIGHTING);
             if (highlighting != null)
@@ -210,6 +197,25 @@ namespace org.apache.solr.SolrSharp.Results
                     records.Add(new HighlightRecord(record.Attributes["name"]?.Value, record));
                 }
                 HighlightingRecords = records.ToArray();
+            }
+
+            XmlNode result = SolrSearcher.GetXmlNode(_xmlresults, XPATH_RESULT);
+            if (result != null)
+            {
+                long.TryParse(result.Attributes["numFound"]?.Value, out _totalresults);
+                int.TryParse(result.Attributes["start"]?.Value, out _startat);
+                foreach (XmlNode doc in result.SelectNodes("doc"))
+                {
+                    AddHighlights(doc, uniqueKey);
+                    _searchrecords.Add(InitSearchRecord(doc));
+                }
+            }
+            _rows = _searchrecords.Count;
+
+            XmlNode facetCounts = SolrSearcher.GetXmlNode(_xmlresults, XPATH_FACET_COUNTS);
+            if (facetCounts != null)
+            {
+                InitFacetResults(facetCounts);
             }
 
             NextCursorMark = SolrSearcher.GetXmlNode(_xmlresults, XPATH_NEXT_CURSOR_MARK)?.InnerText;
@@ -227,6 +233,21 @@ namespace org.apache.solr.SolrSharp.Results
                         OfflineShardsList.Add(address.Contains("://") ? address : "http://" + address);
                     }
                 }
+            }
+        }
+
+        private void AddHighlights(XmlNode doc, string uniqueKey)
+        {
+            string key = uniqueKey == null ? null : doc.SelectSingleNode(string.Format("*[@name='{0}']", uniqueKey))?.InnerText;
+            HighlightRecord highlight = HighlightingRecords?.FirstOrDefault(h => key != null && h.RecordId == key);
+            if (highlight == null)
+            {
+                return;
+            }
+            foreach (XmlNode fragments in highlight.XNodeRecord.ChildNodes)
+            {
+                XmlElement field = doc.SelectSingleNode(string.Format("*[@name='{0}']", fragments.Attributes["name"].Value)) as XmlElement;
+                field?.SetAttribute("hlVal", string.Join(" ", fragments.ChildNodes.Cast<XmlNode>().Select(f => f.InnerText)));
             }
         }
 
