@@ -54,7 +54,7 @@ namespace Pelvevel.InfoRetrieval
         {
             if (valTyp != null)
             {
-                Modifiers = new HashSet<Modifier>(valTyp.Modifiers, new ModifierComparer());
+                Modifiers = new HashSet<Modifier>(valTyp.Modifiers ?? new HashSet<Modifier>(), new ModifierComparer());
                 ValTyp = valTyp.ValTyp;
             }
         }
