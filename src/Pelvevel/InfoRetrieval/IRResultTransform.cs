@@ -75,7 +75,7 @@ namespace Pelvevel.InfoRetrieval
             bool ret = false;
             // Name matching here ignores case and removes every match. Null facets and facets
             // without a name are skipped. Returns true when at least one facet was removed.
-            if (!string.IsNullOrEmpty(paramName))
+            if (facets != null && !string.IsNullOrEmpty(paramName))
                 ret = facets.RemoveWhere((Predicate<IRResultFacet>)(facet => facet != null &&
                                                                !string.IsNullOrEmpty(facet.Name) &&
                                                                string.Compare(facet.Name, paramName, true) == 0)) > 0;
