@@ -218,7 +218,7 @@ namespace Pelvevel.Utils
                 return hashset;
             }
             hashset = new HashSet<string>(comparer);
-            if (collection != null && conv != null)
+            if (collection != null)
             {
                 foreach (var val in collection)
                 {
