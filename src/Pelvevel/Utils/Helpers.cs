@@ -213,8 +213,8 @@ namespace Pelvevel.Utils
                 // Null value throws here or in the ToString call.
                 value = _invalidXMLCtrlCharsRegex.Replace(value, "");
             }
-            // The value is not split, so an embedded "]]>" ends the CDATA section early.
-            return string.Format("<![CDATA[{0}]]>", value.ToString());
+            // An embedded "]]>" is split across two CDATA sections so the section does not end early.
+            return string.Format("<![CDATA[{0}]]>", value.ToString().Replace("]]>", "]]]]><![CDATA[>"));
         }
 
     }    
