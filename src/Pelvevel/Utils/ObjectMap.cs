@@ -152,9 +152,11 @@ namespace Pelvevel.Utils
             {
                 return null;
             }
-            // This returns the live key collection outside the lock, so enumerating it while the
-            // map changes can throw. An empty map gives null.
-            return map.Keys;
+            // This returns a copy of the keys taken under the lock. An empty map gives null.
+            lock (map)
+            {
+                return new List<string>(map.Keys);
+            }
         }
     }
 
