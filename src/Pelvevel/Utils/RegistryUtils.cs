@@ -28,9 +28,8 @@ namespace Pelvevel.Utils
                 // This builds HKLM\SOFTWARE\PelveVel Systems\Galaxy\<instance>\<section>.
                 string SubKey = SOFTWARE + "\\" + PRODUCT_SECTION + "\\" + GALAXY_SECTION + "\\" + _instanceName + "\\" + _sectionName;
 
-                // CreateSubKey creates the key if it does not exist, so a read can leave an empty
-                // key behind and needs write access to HKLM.
-                CVSubKey = Registry.LocalMachine.CreateSubKey(SubKey);
+                // OpenSubKey opens the key read-only and returns null if it does not exist.
+                CVSubKey = Registry.LocalMachine.OpenSubKey(SubKey);
                 if (CVSubKey != null)
                 {
                     // A missing value gives an empty string, because Convert.ToString(null)
