@@ -130,9 +130,8 @@ namespace SolrIRPlugin
                 m_logger.DebugLvl("InsertFieldValue", 1, "Duplicate index-field found [{0}], field is [{1}]", name, field);
                 return;
             }
-            // DateTime.ToString uses the current culture's format, unlike the ISO form written by
-            // InsertDateValue.
-            m_nameValues.Add(name, value.ToString());
+            // Written in the same ISO form as InsertDateValue, converted to UTC.
+            m_nameValues.Add(name, value.ToUniversalTime().ToString("s") + "Z");
         }
 
         /// <summary>
