@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.Web;
 
 namespace SolrIRPlugin.SolrQuery
@@ -192,7 +193,7 @@ namespace SolrIRPlugin.SolrQuery
         /// <summary>
         /// Builds only the date part. A start without an end gets DateTime.MaxValue as its end, and
         /// an end without a start gets DateTime.MinValue as its start. Both fill-ins are written
-        /// with the default ToString, so the engine always receives both bounds.
+        /// in the engine's ISO UTC date format, so the engine always receives both bounds.
         /// </summary>
         public string DateTimeUrlParameters
         {
@@ -211,12 +212,12 @@ namespace SolrIRPlugin.SolrQuery
                         AddToFacetParam(UrlParamFieldPreset + SOLR_FACET_DATE_END, EndDateTime);
                     }
                     else{
-                        AddToFacetParam(UrlParamFieldPreset + SOLR_FACET_DATE_END,  DateTime.MaxValue.ToString());
+                        AddToFacetParam(UrlParamFieldPreset + SOLR_FACET_DATE_END,  DateTime.MaxValue.ToString("yyyy-MM-dd'T'HH:mm:ss'Z'", CultureInfo.InvariantCulture));
                     }
                 }
                 else if(!string.IsNullOrEmpty(EndDateTime))
                 {
-                    AddToFacetParam(UrlParamFieldPreset + SOLR_FACET_DATE_START,  DateTime.MinValue.ToString());
+                    AddToFacetParam(UrlParamFieldPreset + SOLR_FACET_DATE_START,  DateTime.MinValue.ToString("yyyy-MM-dd'T'HH:mm:ss'Z'", CultureInfo.InvariantCulture));
                     AddToFacetParam(UrlParamFieldPreset + SOLR_FACET_DATE_END, EndDateTime);
                 }
                 // Gap, hard end and the other-counts are each optional and are written only when
