@@ -168,11 +168,18 @@ namespace SolrIRPlugin.SolrQuery
 
                 if (fieldNames != null && fieldNames.Length > 0)
                 {
-                    // When any alias is set, the fl list is built only from aliases, so plain
-                    // field names added through AddFieldNames are left out of the request.
+                    // When any alias is set, the fl list holds the aliases plus every plain field
+                    // name added through AddFieldNames that is not already requested under an alias.
                     if (aliasFields?.Count > 0)
                     {
                         List<string> alias = new List<string>();
+                        foreach (string name in fieldNames.ToString().Split(','))
+                        {
+                            if (!this.aliasFields.ContainsValue(name))
+                            {
+                                alias.Add(name);
+                            }
+                        }
                         foreach (string idxName in this.aliasFields.Keys)
                         {
                             // Each entry is written as alias:indexField, for example
