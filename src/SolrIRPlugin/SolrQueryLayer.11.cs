@@ -241,12 +241,13 @@ namespace SolrIRPlugin
                 // the facet actual request, will be built
                 if (IsQueryFacet(sf))
                 {
-                    // This assigns rather than merges, so a query sub-facet replaces entries built
-                    // for earlier sub-facets in the same loop.
-                    sfMap = BuildFacet(prefix, sf, subreqrespinfo);
+                    // Query keys are merged into the map alongside entries built for earlier
+                    // sub-facets in the same loop.
+                    Dictionary<string, object> queryMap = BuildFacet(prefix, sf, subreqrespinfo);
 
-                    foreach(KeyValuePair<string, object> item in sfMap)
+                    foreach(KeyValuePair<string, object> item in queryMap)
                     {
+                        sfMap[item.Key] = item.Value;
                         // Every query key from this sub-facet maps to the same request info.
                         reqRespInfo.subFacetInfo[item.Key] = subreqrespinfo;
                     }
