@@ -310,11 +310,11 @@ namespace SolrIRPlugin
 
             char[] wildcardChars = { '*', '?' };
             // A value already starting with a quote is left unquoted. Otherwise it is quoted when
-            // it has a space or no wildcard, so a plain term like abc becomes "abc", while ab*
-            // stays bare so the wildcard still works.
+            // it has no wildcard, or a space once wildcards are escaped, so a plain term like abc
+            // becomes "abc", while ab* stays bare so the wildcard still works.
             if (!processedValue.StartsWith("\""))
             {
-                if (processedValue.Contains(@" ") || processedValue.IndexOfAny(wildcardChars) < 0)
+                if ((escapeSpecialChars && processedValue.Contains(@" ")) || processedValue.IndexOfAny(wildcardChars) < 0)
                 {                   
                     processedValue = '"' + processedValue + '"';
                 }
