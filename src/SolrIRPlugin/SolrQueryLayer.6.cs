@@ -398,6 +398,8 @@ namespace SolrIRPlugin
 
             // Only substituted names are stored in the map. Fields that need no change are looked
             // up in the schema again on every call.
+            lock (fieldMap)
+            {
             if (!fieldMap.ContainsKey(solrFieldName))
             {
                 SolrField schemaField = solrSearcher.SolrSchema.GetSolrField(solrFieldName);
@@ -467,6 +469,7 @@ namespace SolrIRPlugin
             else
             {
                 solrField = fieldMap[solrFieldName];
+            }
             }
             return solrField;
         }
