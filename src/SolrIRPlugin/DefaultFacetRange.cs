@@ -22,11 +22,11 @@ namespace SolrIRPlugin
         }
 
         /// <summary>
-        /// Yesterday: from midnight a day ago to one second before midnight today.
+        /// Yesterday and today: from midnight a day ago to the end of today.
         /// </summary>
         public static DateTime[] MTM_RANGE1
         {
-            get { return new DateTime[] { Today.AddDays(-1), Today.AddSeconds(-1) }; }
+            get { return new DateTime[] { Today.AddDays(-1), Today.AddDays(1).AddSeconds(-1) }; }
         }
 
         /// <summary>

@@ -423,6 +423,7 @@ namespace SolrIRPlugin
 
                     foreach (KeyValuePair<string, StatsRequestHolder> entry in statsRequests)
                     {
+                        statFieldNames = new List<string>();
                         List<StatsFacetRequestHolder> responseStatsFacetRequestHolder = new List<StatsFacetRequestHolder>();
 
                         /* Set stat faceting args as needed*/
@@ -475,9 +476,8 @@ namespace SolrIRPlugin
 
                                 if (!string.IsNullOrEmpty(statQuery))
                                 {
-                                    // statFieldNames is declared outside the per-entry loop, so
-                                    // each later stats entry also carries the queries of every
-                                    // earlier entry.
+                                    // statFieldNames is renewed for each stats entry, so each
+                                    // entry carries only its own queries.
                                     statFieldNames.Add(statQuery);
                                     if (!statsQueryMap.ContainsKey(entry.Value.statsField))
                                     {
@@ -711,12 +711,12 @@ namespace SolrIRPlugin
                     case "AccessTime":
                         {
                             // The buckets are relative to DateTime.Today, so results change at
-                            // midnight and the buckets overlap: a file modified today counts in 7,
+                            // midnight and the buckets overlap: a file modified today counts in 1, 7,
                             // 30 and 365 days.
                             var accessTimeFacets = new DM2SolrFacet(false);
                             // < 1 day
                             accessTimeFacets.AddQuery(exludeTag + BuildRangeQuery(clientFieldName,
-                                FormatTime(DateTime.Today.AddDays(-1)), FormatTime(DateTime.Today.AddSeconds(-1)), false, false));
+                                FormatTime(DateTime.Today.AddDays(-1)), FormatTime(DateTime.Today.AddDays(1).AddSeconds(-1)), false, false));
 
                             // < 7 days
                             accessTimeFacets.AddQuery(exludeTag + BuildRangeQuery(clientFieldName,
