@@ -168,10 +168,9 @@ namespace SolrIRPlugin
                             queryBuilder.AddSearchParameter("skipCopyFields", keyValuePair.Value);
                             break;
                         default:
-                            // The base receives the whole list, not just this pair, so it is
-                            // called once per unrecognised key and may process the other entries
-                            // again.
-                            base.HandleExtraParameters(queryBuilder, extraParams);
+                            // The base receives only this unrecognised pair, so each entry is
+                            // processed once.
+                            base.HandleExtraParameters(queryBuilder, new[] { keyValuePair });
                             break;
                     }
                 }
