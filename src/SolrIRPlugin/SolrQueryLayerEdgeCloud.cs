@@ -97,9 +97,9 @@ namespace SolrIRPlugin
             // complete element.
             var updateFields = string.Join("",values);
             var trimParenthesis = new char[] { '(', ')' };
-            // Strips every leading and trailing parenthesis, so "((a))" becomes "a", before the
+            // Strips parentheses that enclose the whole query, so "((a))" becomes "a", before the
             // query is wrapped in a graph query.
-            query = query.Trim(trimParenthesis);
+            query = StripEnclosingParenthesis(query, trimParenthesis);
             // The graph follows parent GUID to content id, so matching documents and their
             // descendants are selected.
             var graphquery = this.BuildGraphQueryParameter(
@@ -107,13 +107,29 @@ namespace SolrIRPlugin
                     this.GetDefaultSolrFieldName("CONTENTID"),
                     query, true, subQuery);
 
-            // The graph query and the update fields are placed into the XML as they are, without
-            // escaping.
-            updateFields = $"<doc><query>{graphquery}</query>{updateFields}</doc>";
+            // The graph query is escaped for XML; the update fields are placed into the XML as
+            // they are.
+            updateFields = $"<doc><query>{System.Security.SecurityElement.Escape(graphquery)}</query>{updateFields}</doc>";
 
             this.logger.Error("SolrQueryLayerEdgeCloud:BuildRecursiveUpdateQuery", "Update query:" + updateFields);
 
             return updateFields;
+        }
+
+        private static string StripEnclosingParenthesis(string text, char[] parenthesis)
+        {
+            while (text.Length >= 2 && text[0] == parenthesis[0] && text[text.Length - 1] == parenthesis[1])
+            {
+                int depth = 0;
+                for (int i = 0; i < text.Length - 1; i++)
+                {
+                    if (text[i] == parenthesis[0]) depth++;
+                    else if (text[i] == parenthesis[1]) depth--;
+                    if (depth == 0) return text;
+                }
+                text = text.Substring(1, text.Length - 2);
+            }
+            return text;
         }
     }
 }
