@@ -35,9 +35,8 @@ namespace SolrIRPlugin
                         queryBuilder.AddSearchParameter("cvUpdateHandlerOverride", keyValuePair.Value);
                         break;
                     default:
-                        // Handing over the whole list means the edge layer processes every entry
-                        // again once for each key that is not handled here.
-                        base.HandleExtraParameters(queryBuilder, extraParams);
+                        // Only the entry that is not handled here is handed over to the edge layer.
+                        base.HandleExtraParameters(queryBuilder, new[] { keyValuePair });
                         break;
                 }
             }
