@@ -51,9 +51,8 @@ namespace SolrIRPlugin
                             }
                             break;
                         default:
-                            // The whole extraParams list goes to the base, once for every
-                            // unrecognised key, not just the current pair.
-                            base.HandleExtraParameters(queryBuilder, extraParams);
+                            // Only the current unrecognised pair goes to the base.
+                            base.HandleExtraParameters(queryBuilder, new[] { keyValuePair });
                             break;
                     }
                 }
