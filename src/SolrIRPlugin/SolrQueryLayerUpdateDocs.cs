@@ -13,8 +13,8 @@ namespace SolrIRPlugin
     public class SolrQueryLayerUpdateDocs : SolrQueryLayer
     {
         /// <summary>
-        /// Clauses accumulate across BuildQueryFilter and Execute calls and are never cleared, so
-        /// one instance keeps every filter and query string it has been given.
+        /// Clauses accumulate across BuildQueryFilter calls and are never cleared, so one instance
+        /// keeps every filter it has been given; query strings are not stored.
         /// </summary>
         private List<string> qEraseDocsFilter;
         public SolrQueryLayerUpdateDocs()
@@ -89,11 +89,12 @@ namespace SolrIRPlugin
             {
                 // The query string joins the stored filters, so the documents changed must match
                 // all of them at once.
-                qEraseDocsFilter.Add(queryString);
+                List<string> queryClauses = new List<string>(qEraseDocsFilter);
+                queryClauses.Add(queryString);
 
                 // Overwritten here, so the catch blocks below log the combined query rather than
                 // the caller's original string.
-                queryString = BuildQuery(qEraseDocsFilter, QueryOperator.AND);
+                queryString = BuildQuery(queryClauses, QueryOperator.AND);
                 
                 SolrQuery.DM2SolrQueryBuilder queryBuilder = new SolrQuery.DM2SolrQueryBuilder(solrSearcher, queryString, queryFilters, 3);
                 SetPagingParameters(queryBuilder, pagesize, offset);
