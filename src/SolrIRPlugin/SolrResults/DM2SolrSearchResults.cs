@@ -105,8 +105,8 @@ namespace SolrIRPlugin.SolrResults
                 List<string> fields = GetStatsFields();
                 _statsResultFields = GetStatsResultFields();
                 // Keys come from the stats.field request parameters. InitStatResults indexes this
-                // dictionary by the field name found in the response, so each returned stats field
-                // has to appear among the requested ones.
+                // dictionary by the field name found in the response. A returned stats field that is
+                // not among the requested ones gets an empty query list.
                 Dictionary<string, List<string>> statsQueries = GetStatsQueries(fields);
                 this.InitStatResults(stats_fields, statsQueries);
             }
@@ -391,9 +391,9 @@ namespace SolrIRPlugin.SolrResults
                     stat_name = xn_child.Attributes[XPATH_FACETRESULTS_FIELD_NAME].Value;
                     if (xn_child.ChildNodes != null && xn_child.ChildNodes.Count > 0)
                     {
-                        // Throws KeyNotFoundException when the response names a stats field that
-                        // was not in the request's stats.field parameters.
-                        _statsresults.Add(new DM2SolrStatistics(stat_name, xn_child, statsQueries[stat_name]));
+                        // A stats field that was not in the request's stats.field parameters
+                        // gets an empty query list.
+                        _statsresults.Add(new DM2SolrStatistics(stat_name, xn_child, statsQueries.ContainsKey(stat_name) ? statsQueries[stat_name] : new List<string>()));
                     }
                 }
 
@@ -519,10 +519,9 @@ namespace SolrIRPlugin.SolrResults
             System.Xml.XmlNode rootGroupedNode = SolrSearcher.GetXmlNode(this._xmlresults,
               "response/lst[@name='grouped']");
 
-            // groupField is dereferenced whenever a grouped node exists. The request must
-            // therefore echo group.field along with the grouped output.
+            // Grouped output is read only when the request echoed a non-empty group.field.
             if (rootGroupedNode != null && rootGroupedNode.ChildNodes != null &&
-                rootGroupedNode.ChildNodes.Count > 0 && !string.IsNullOrEmpty(groupField.InnerText))
+                rootGroupedNode.ChildNodes.Count > 0 && groupField != null && !string.IsNullOrEmpty(groupField.InnerText))
             {
                 //first level is the group name.
                 string groupOn = groupField.InnerText;
@@ -749,7 +748,7 @@ namespace SolrIRPlugin.SolrResults
         /// <summary>
         /// Same rules as longParseIgnoreNaN. For example, "NaN" or "" give 0.0 and "1.5E3" gives
         /// 1500. The current culture is tried as a fallback, for example for a comma decimal
-        /// separator. Negative values are rejected because AllowLeadingSign is not included.
+        /// separator. Unlike longParseIgnoreNaN, a leading sign is allowed, so negative values parse.
         /// </summary>
         public static double doubleParseIgnoreNaN(String value)
         {
@@ -759,6 +758,7 @@ namespace SolrIRPlugin.SolrResults
                 if (!string.IsNullOrEmpty(value) && string.Compare(NaN, value) != 0)
                 {
                     result = double.Parse(value, System.Globalization.NumberStyles.AllowDecimalPoint |
+                                                 System.Globalization.NumberStyles.AllowLeadingSign |
                                                  System.Globalization.NumberStyles.AllowExponent,
                                      new System.Globalization.CultureInfo("en-US", false));
                 }
@@ -766,6 +766,7 @@ namespace SolrIRPlugin.SolrResults
             catch (Exception)
             {
                 if (!double.TryParse(value, System.Globalization.NumberStyles.AllowDecimalPoint |
+                                            System.Globalization.NumberStyles.AllowLeadingSign |
                                             System.Globalization.NumberStyles.AllowExponent,
                                  System.Globalization.CultureInfo.CurrentCulture, out result))
                 {
