@@ -163,9 +163,10 @@ namespace SolrIRPlugin.Streaming
                     foreach (var key in arrayKeys.ToList())
                     {
                         var arr = dict[key] as JArray;
-                        // Arrays become object arrays of plain values; an element that is not a
-                        // JValue, such as a nested object, becomes null.
-                        dict[key] = arr.Values().Select(x => (x as JValue).Value).ToArray();
+                        // Arrays become object arrays of plain values (nested arrays are
+                        // flattened); a token that is not a JValue, such as a property of a nested
+                        // object, becomes null.
+                        dict[key] = arr.Values().Select(x => (x as JValue)?.Value).ToArray();
                     }
                     yield return dict;
                 }
