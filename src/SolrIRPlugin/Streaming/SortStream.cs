@@ -63,7 +63,7 @@ namespace SolrIRPlugin.Streaming
             }
 
             // both params are required by the exp...
-            if(this.SortParams == null || !this.SortParams.Contains(SortBy))
+            if(!string.IsNullOrEmpty(SortBy) && (this.SortParams == null || !this.SortParams.Contains(SortBy)))
             {
                 this.SortParams = this.SortParams ?? new List<string>();
                 this.SortParams.Add(SortBy);
