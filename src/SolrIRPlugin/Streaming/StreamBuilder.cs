@@ -428,7 +428,7 @@ namespace SolrIRPlugin.Streaming
             };
 
             newSort = String.IsNullOrEmpty(newSort) ? stat.Buckets[group].Sort : newSort;
-            facetStream.BucketSorts.Add(stat.Buckets[group].Sort);
+            facetStream.BucketSorts.Add(newSort);
             // A limit of -1 returns all buckets. Any limit is applied later by the TopStream in
             // CreateStatStream.
             facetStream.BucketSizeLimit = -1;
@@ -998,7 +998,8 @@ namespace SolrIRPlugin.Streaming
                 {
                     filterQueries.Add(System.Web.HttpUtility.UrlDecode(query.ToString()));
                 }
-                queryString.Append(" AND ");
+                queryString.Insert(0, "(");
+                queryString.Append(") AND ");
                 queryString.Append(string.Join(" AND ",filterQueries.ToArray()));
             }
             return queryString.ToString();
