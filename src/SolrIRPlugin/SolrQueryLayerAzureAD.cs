@@ -774,8 +774,8 @@ namespace SolrIRPlugin
                             break;
                         default:
                             // Parameters other than Commit are passed on to the base handler,
-                            // which receives the whole collection.
-                            base.HandleExtraParameters(queryBuilder, extraParams);
+                            // one at a time.
+                            base.HandleExtraParameters(queryBuilder, new[] { param });
                             break;
                     }
                 }

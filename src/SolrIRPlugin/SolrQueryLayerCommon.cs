@@ -35,8 +35,8 @@ namespace SolrIRPlugin
                     }
                     else
                     {
-                        // Passes the whole list to the base, once for each non-routingkey entry.
-                        base.HandleExtraParameters(queryBuilder, extraParams);
+                        // Passes only this non-routingkey entry to the base.
+                        base.HandleExtraParameters(queryBuilder, new[] { keyValuePair });
                     }
                 }
             }

@@ -178,10 +178,8 @@ namespace SolrIRPlugin
                             break;
 
                         default:
-                            // The base class gets the whole parameter list each time an unmatched
-                            // key appears, so with several such keys it goes through the list more
-                            // than once.
-                            base.HandleExtraParameters(queryBuilder, extraParams);
+                            // The base class gets only the unmatched parameter.
+                            base.HandleExtraParameters(queryBuilder, new[] { param });
                             break;
                     }
                 }

@@ -90,8 +90,8 @@ namespace SolrIRPlugin
                             queryBuilder.AddSearchParameter("updateRows", updateRows.ToString());
                             break;
                         default:
-                            // The base receives the whole list once for each key not handled here.
-                            base.HandleExtraParameters(queryBuilder, extraParams);
+                            // The base receives only the key not handled here.
+                            base.HandleExtraParameters(queryBuilder, new[] { keyValuePair });
                             break;
                     }
                 }

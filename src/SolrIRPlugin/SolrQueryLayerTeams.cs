@@ -313,9 +313,8 @@ namespace SolrIRPlugin
                             }
                             break;
                         default:
-                            // The full parameter list is passed to the base class once for each
-                            // unmatched key.
-                            base.HandleExtraParameters(queryBuilder, extraParams);
+                            // Only the unmatched parameter is passed to the base class.
+                            base.HandleExtraParameters(queryBuilder, new[] { param });
                             break;
                     }
                 }
