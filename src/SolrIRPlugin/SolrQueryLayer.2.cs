@@ -601,15 +601,15 @@ namespace SolrIRPlugin
 
             // query = (JIRAId:202396022 jid:1234) ----->  JIRAId:202396022 jid:1234
             char[] trimFirstLastChar = new char[] { '(', ')' };
-            // Trim removes every leading and trailing parenthesis, not one matching pair. For
-            // example, ((a) OR (b)) becomes a) OR (b.
-            query = query.Trim(trimFirstLastChar);
+            // Only parentheses that enclose the whole query are removed. For example,
+            // ((a) OR (b)) becomes (a) OR (b), and (a) OR (b) stays as it is.
+            query = System.Security.SecurityElement.Escape(StripEnclosingParenthesis(query, trimFirstLastChar));
             string jsonUpdateCond = string.Empty;
             string mainQueryFetchFiledNameTags = string.Empty;
             string subQueryQFieldNameTags = string.Empty;
             if (!string.IsNullOrEmpty(updateCondition))
             {
-                updateCondition = updateCondition.Trim(new char[] { '(', ')' });
+                updateCondition = System.Security.SecurityElement.Escape(StripEnclosingParenthesis(updateCondition, trimFirstLastChar));
                 jsonUpdateCond = string.Format("<updateQuery condition=\"{0}\"/>", updateCondition);
             }
 
@@ -621,7 +621,7 @@ namespace SolrIRPlugin
 
             if (!string.IsNullOrWhiteSpace(subQuery))
             {
-                jsonSubQuery = string.Format("<loopSubQuery>{0}</loopSubQuery>", subQuery);
+                jsonSubQuery = string.Format("<loopSubQuery>{0}</loopSubQuery>", System.Security.SecurityElement.Escape(subQuery));
             }
 
             if (!string.IsNullOrEmpty(mainQueryFetchFieldName))
@@ -637,6 +637,26 @@ namespace SolrIRPlugin
             // sub-query, then the field values.
             str = string.Format("<doc{0}>{1}{2}<loopDynamicQuery increaseTick=\"{3}\">{4}</loopDynamicQuery>{5}{6}{7}</doc>", softCommitStr, mainQueryFetchFiledNameTags, subQueryQFieldNameTags, incrementTicks.ToString().ToLower(), query, jsonUpdateCond, jsonSubQuery, str);
             return str;
+        }
+
+        /// <summary>
+        /// Removes pairs of parentheses that enclose the whole text, so "((a))" gives "a" while
+        /// "(a) OR (b)" is returned unchanged.
+        /// </summary>
+        protected static string StripEnclosingParenthesis(string text, char[] parenthesis)
+        {
+            while (text.Length >= 2 && text[0] == parenthesis[0] && text[text.Length - 1] == parenthesis[1])
+            {
+                int depth = 0;
+                for (int i = 0; i < text.Length - 1; i++)
+                {
+                    if (text[i] == parenthesis[0]) depth++;
+                    else if (text[i] == parenthesis[1]) depth--;
+                    if (depth == 0) return text;
+                }
+                text = text.Substring(1, text.Length - 2);
+            }
+            return text;
         }
 
         public string BuildRecursiveUpdateQuery(List<string> values, string query, string subQuery,

@@ -115,21 +115,5 @@ namespace SolrIRPlugin
 
             return updateFields;
         }
-
-        private static string StripEnclosingParenthesis(string text, char[] parenthesis)
-        {
-            while (text.Length >= 2 && text[0] == parenthesis[0] && text[text.Length - 1] == parenthesis[1])
-            {
-                int depth = 0;
-                for (int i = 0; i < text.Length - 1; i++)
-                {
-                    if (text[i] == parenthesis[0]) depth++;
-                    else if (text[i] == parenthesis[1]) depth--;
-                    if (depth == 0) return text;
-                }
-                text = text.Substring(1, text.Length - 2);
-            }
-            return text;
-        }
     }
 }
