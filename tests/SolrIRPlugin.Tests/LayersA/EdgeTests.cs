@@ -61,8 +61,10 @@ namespace SolrIRPlugin.Tests.LayersA
                 Assert.Equal(new[] { "cvupdate/v2", "cvupdate/v2", "contentindex/v2", "select", "select" }, Writes<SolrQueryLayerVirtualMachine>(server, "vm"));
 
                 IQueryLayer edge = SolrStandInFixture.Connect<SolrQueryLayerEdge>(server.BaseUrl + "/edge");
-                edge.InsertDocuments(edge.BuildFinalUpdateQuery(Doc(edge, ("CONTENTID", "e1"))), Params("COMMIT_ACTION", "true", "MAX_VERSIONS", "3", "TRANSACTION_ID", "t9"));
+                edge.InsertDocuments(edge.BuildFinalUpdateQuery(Doc(edge, ("CONTENTID", "e1"))), Params("COMMIT_ACTION", "true", "MAX_VERSIONS", "3", "TRANSACTION_ID", "t9", "datasourceName", "box", "enableExactSearch", "true"));
                 Assert.Subset(Sent(server), new HashSet<string> { "commit=true", "maxversions=3", "transactionid=t9", "disableAtomicCheck=true" });
+                // Parameters the edge layer leaves to the base are sent once each.
+                Assert.Single(server.RequestLog.Last().Split('?', '&'), p => p == "fm.dsname=box");
                 // No extra parameters at all is allowed: the atomic check is still switched off.
                 edge.InsertDocuments(edge.BuildFinalUpdateQuery(Doc(edge, ("CONTENTID", "e2"))), null);
                 Assert.Contains("disableAtomicCheck=true", Sent(server));

@@ -50,6 +50,10 @@ namespace SolrIRPlugin.Tests.LayersB
 
             Assert.Equal("2", response.searchResult);
             Assert.Equal(new[] { "m1", "m2" }, Ids(search, search.BuildQuery("CISTATE", "5")));
+            // A later query string replaces the earlier one; only the filters stay.
+            layer.ExtendedSearchParameters["newvalue"] = new List<string> { "6" };
+            layer.Execute(SearchType.UPDATEINDEX_DOCS, layer.BuildQuery("CONTENTID", "m1"), 10, 0);
+            Assert.Equal("1", ((CVSimpleSearchResp)layer.Execute(SearchType.UPDATEINDEX_DOCS, layer.BuildQuery("CONTENTID", "m2"), 10, 0)).searchResult);
         }
 
         [Fact]

@@ -83,19 +83,40 @@ namespace SolrIRPlugin.Tests.SearchJobs
         }
 
         [Fact]
+        public void TodaysItemsCountInTheNewestModifiedTimeBucketAndNegativeStatisticsParse()
+        {
+            IQueryLayer layer = SolrStandInFixture.Connect<SolrQueryLayer>(solr.NewCoreUrl());
+            Docs.Add(layer, new Dictionary<string, string> { { "CONTENTID", "t" }, { "SIZEINKB", "-30" }, { "MODIFIEDTIME", System.DateTime.UtcNow.ToString("yyyy-MM-dd'T'HH:mm:ss'Z'") } });
+            layer.EnableFacetQuery = true;
+            layer.AddFacet("ModifiedTime", null);
+            layer.AddStats(new StatsInfo { statsField = "SIZEINKB" });
+
+            CVSearchResp response = layer.Execute("*:*", 10, 0);
+
+            Assert.Contains(response.facetResults.facetResult.Single().dateParameter, d => d.gapInDays == 1 && d.count == 1);
+            Assert.Equal(-30, response.facetResults.statsResult.Single().statistics.min);
+        }
+
+        [Fact]
         public void JsonFacetsAndStatsNeedEnableJsonFacets()
         {
             IQueryLayer json = SearchDocs.Connect(solr);
             IQueryLayer classic = SearchDocs.Connect(solr);
             json.EnableFacetQuery = classic.EnableFacetQuery = true;
             json.EnableJSONFacets = true;
-            json.AddFacet(new FacetInfo { name = "CLIENTID", count = 5 });
+            json.AddFacet(new FacetInfo { name = "CLIENTID", count = 5, advOptions = new FacetInfoAdvOptions { subFacets = new List<FacetInfo>
+            {
+                new FacetInfo { name = "DATA_TYPE", count = 5 },
+                new FacetInfo { name = "EXT_NAME", stringParameter = new List<StringParameter> { new StringParameter { name = "pdf" } } }
+            } } });
             json.AddStats(new StatsInfo { statsField = "SIZEINKB" });
             classic.AddFacet(new FacetInfo { name = "CLIENTID", count = 5 });
 
             CVSearchResp response = json.Execute("*:*", 10, 0);
 
             Assert.Equal(new[] { "3:2", "2:1" }, response.facetResults.facetResult.Single().stringParameter.Select(p => p.name + ":" + p.count));
+            List<FacetInfo> inClient3 = response.facetResults.facetResult.Single().stringParameter[0].subFacets;
+            Assert.Equal(new[] { "DATA_TYPE 1:1 2:1", "EXT_NAME pdf:1" }, inClient3.Select(f => f.name + string.Concat(f.stringParameter.Select(p => " " + p.name + ":" + p.count))));
             Assert.Equal(142, response.facetResults.statsResult.Single().statistics.sum);
             Assert.Null(classic.Execute("*:*", 10, 0).facetResults?.facetResult);
         }

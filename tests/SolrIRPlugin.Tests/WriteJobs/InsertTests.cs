@@ -26,7 +26,7 @@ namespace SolrIRPlugin.Tests.WriteJobs
         public void InsertedDocumentsAreFoundByALaterSearchAndTheRowsReported()
         {
             IQueryLayer layer = SolrStandInFixture.Connect<SolrQueryLayer>(solr.NewCoreUrl());
-            string a = layer.BuildUpdateQuery(new List<string> { layer.BuildUpdateQuery("CONTENTID", "a"), layer.BuildUpdateQuery("EMAIL_SUBJECT", "R&D <draft> ]] report"), layer.BuildUpdateQuery("CLIENTID", "3") });
+            string a = layer.BuildUpdateQuery(new List<string> { layer.BuildUpdateQuery("CONTENTID", "a"), layer.BuildUpdateQuery("EMAIL_SUBJECT", "R&D <draft> ]]> report"), layer.BuildUpdateQuery("CLIENTID", "3") });
             string b = layer.BuildUpdateQuery(new List<string> { layer.BuildUpdateQuery("CONTENTID", "b"), layer.BuildUpdateQuery("EMAIL_SUBJECT", "Budget"), layer.BuildUpdateQuery("CLIENTID", "3") });
 
             CVSearchResp inserted = layer.InsertDocuments(layer.BuildFinalUpdateQuery(a + b), new[] { new KeyValuePair<string, string>("datasourceFlag", "3") });
@@ -42,7 +42,7 @@ namespace SolrIRPlugin.Tests.WriteJobs
             Assert.Null(keyless.proccessingInfo);
             CVSearchResp all = layer.Execute("*:*", 10, 0);
             Assert.Equal("a,b,c", Item.Ids(all));
-            Assert.Equal("R&D <draft> ]] report", all.searchResult.resultItem.Single(i => i.documentId == "a").appSpecific.eMail.subject);
+            Assert.Equal("R&D <draft> ]]> report", all.searchResult.resultItem.Single(i => i.documentId == "a").appSpecific.eMail.subject);
 
             CVSearchResp page = layer.InsertDocuments("clid:3", new[] { new KeyValuePair<string, string>("rows", "1"), new KeyValuePair<string, string>("start", "1") }, (int)DM2SolrQueryConstants.RequestHandlers.populate);
             Assert.Equal(2, page.proccessingInfo.totalHits);

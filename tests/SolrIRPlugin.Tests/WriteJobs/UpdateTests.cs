@@ -79,6 +79,10 @@ namespace SolrIRPlugin.Tests.WriteJobs
 
                 Assert.Equal(3, response.proccessingInfo.totalHits);
                 Assert.Equal("r,r1,r11", Item.Ids(layer.Execute("cistate:7", 10, 0)));
+                // Separate groups keep their parentheses, and && reaches the server as it was written.
+                string groups = layer.BuildRecursiveUpdateQuery(new List<string> { layer.BuildAtomicUpdateQuery("CISTATE", "9", null, OperationType.SET) }, "(contentid:x) OR (contentid:r2 && clid:4)", null, false, true);
+                layer.UpdateDocuments(layer.BuildFinalAtomicUpdateQuery(new List<string> { groups }), null);
+                Assert.Equal("r2,x", Item.Ids(layer.Execute("cistate:9", 10, 0)));
             }
             IQueryLayer based = SolrStandInFixture.Connect<SolrQueryLayer>(solr.NewCoreUrl());
             Docs.Add(based, Item.Of("CONTENTID", "r", "CLIENTID", "2"), Item.Of("CONTENTID", "r1", "PARENT_GUID", "r", "CLIENTID", "3"), Item.Of("CONTENTID", "r11", "PARENT_GUID", "r1", "CLIENTID", "3"));
