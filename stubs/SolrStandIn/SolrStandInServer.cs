@@ -17,7 +17,7 @@ namespace SolrStandIn
 {
     /// <summary>
     /// The Solr stand-in: an HttpListener on http://127.0.0.1:PORT/ answering what the plug-in sends, routed on
-    /// the shape of each request (solr-wire.md §8.1). Cores are the path segment after /solr/, created on first
+    /// the shape of each request. Cores are the path segment after /solr/, created on first
     /// use; every core starts from the shipped schema file.
     /// </summary>
     public class SolrStandInServer : IDisposable

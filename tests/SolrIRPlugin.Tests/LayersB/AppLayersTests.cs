@@ -8,7 +8,7 @@ using Xunit;
 namespace SolrIRPlugin.Tests.LayersB
 {
     /// <summary>
-    /// Teams, D365, AzureAD: teamsItem, d365Item and azureADItem filled from the documents' fields (jobs.md §2.2).
+    /// Teams, D365, AzureAD: teamsItem, d365Item and azureADItem filled from the documents' fields.
     /// </summary>
     [Collection("solr")]
     public class AppLayersTests

@@ -8,7 +8,7 @@ namespace SolrIRPlugin.Tests.LayersB
 {
     /// <summary>
     /// DatacubeFS, DatacubeDbAnalysis, DatacubeGmail, DatacubeGoogleDrive, DatacubeOnedrive, DatacubeSharepoint:
-    /// their field maps over the v2 file-system index (jobs.md §2.2).
+    /// their field maps over the v2 file-system index.
     /// </summary>
     [Collection("solr")]
     public class DatacubeLayersTests

@@ -10,7 +10,7 @@ namespace SolrIRPlugin.Tests.LayersB
 {
     /// <summary>
     /// ExchangeIdx, ExchangeIdxCloud, ExchangeIdxV2Schema, DatacubeExchange: escaped values, e-mail items and the
-    /// facet field names of the cloud mailbox index (jobs.md §2.2).
+    /// facet field names of the cloud mailbox index.
     /// </summary>
     [Collection("solr")]
     public class ExchangeLayersTests

@@ -9,7 +9,7 @@ namespace SolrIRPlugin.Tests.LayersB
 {
     /// <summary>
     /// UpdateDocs, DeleteDocs, SearchAndUpdateDocs: bulk state update, admin delete with its reply codes and the
-    /// cursor-paged update (jobs.md §2.2).
+    /// cursor-paged update.
     /// </summary>
     [Collection("solr")]
     public class UpdateLayersTests

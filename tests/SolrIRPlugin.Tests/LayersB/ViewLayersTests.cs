@@ -11,7 +11,7 @@ namespace SolrIRPlugin.Tests.LayersB
 {
     /// <summary>
     /// Healthcare, Reporting, Notification, RSOLR, Analytics, AllView, Common: their facets, custom properties and
-    /// query rules (jobs.md §2.2).
+    /// query rules.
     /// </summary>
     [Collection("solr")]
     public class ViewLayersTests

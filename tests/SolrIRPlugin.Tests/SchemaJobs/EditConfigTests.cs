@@ -8,7 +8,7 @@ using Xunit;
 namespace SolrIRPlugin.Tests.SchemaJobs
 {
     /// <summary>
-    /// J16: config reads and edits through IQueryLayer in cloud mode.
+    /// Config reads and edits through IQueryLayer in cloud mode.
     /// </summary>
     [Collection("solr")]
     public class EditConfigTests

@@ -9,7 +9,7 @@ using Xunit;
 namespace SolrIRPlugin.Tests.SchemaJobs
 {
     /// <summary>
-    /// J16: schema reads and edits through IQueryLayer in cloud mode.
+    /// Schema reads and edits through IQueryLayer in cloud mode.
     /// </summary>
     [Collection("solr")]
     public class EditSchemaTests

@@ -8,7 +8,7 @@ using Xunit;
 namespace SolrIRPlugin.Tests.SearchJobs
 {
     /// <summary>
-    /// J6: a search through IQueryLayer.Execute returns the matching documents with their mapped properties,
+    /// A search through IQueryLayer.Execute returns the matching documents with their mapped properties,
     /// highlighted when asked.
     /// </summary>
     [Collection("solr")]

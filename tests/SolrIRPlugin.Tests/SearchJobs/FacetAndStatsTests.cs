@@ -9,7 +9,7 @@ using Xunit;
 namespace SolrIRPlugin.Tests.SearchJobs
 {
     /// <summary>
-    /// J7: facet counts and statistics computed from the stored documents come back with a search.
+    /// Facet counts and statistics computed from the stored documents come back with a search.
     /// </summary>
     [Collection("solr")]
     public class FacetAndStatsTests

@@ -8,7 +8,7 @@ using Xunit;
 namespace SolrIRPlugin.Tests.SearchJobs
 {
     /// <summary>
-    /// J2: client field names translate to index field names and back.
+    /// Client field names translate to index field names and back.
     /// </summary>
     [Collection("solr")]
     public class FieldNameTests

@@ -10,7 +10,7 @@ using Xunit;
 namespace SolrIRPlugin.Tests.SearchJobs
 {
     /// <summary>
-    /// J4 and J5: filters and settings kept on the layer shape every later search.
+    /// Filters and settings kept on the layer shape every later search.
     /// </summary>
     [Collection("solr")]
     public class FilterAndSettingTests

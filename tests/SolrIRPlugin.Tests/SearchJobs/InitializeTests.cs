@@ -11,7 +11,7 @@ using Xunit;
 namespace SolrIRPlugin.Tests.SearchJobs
 {
     /// <summary>
-    /// J1: Initialize connects a layer to its Solr hosts and takes the keys of the core's schema.
+    /// Initialize connects a layer to its Solr hosts and takes the keys of the core's schema.
     /// </summary>
     [Collection("solr")]
     public class InitializeTests

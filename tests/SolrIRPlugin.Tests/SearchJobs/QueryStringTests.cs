@@ -9,7 +9,7 @@ using Xunit;
 namespace SolrIRPlugin.Tests.SearchJobs
 {
     /// <summary>
-    /// J3: the query strings the layer builds find the documents they describe.
+    /// The query strings the layer builds find the documents they describe.
     /// </summary>
     [Collection("solr")]
     public class QueryStringTests

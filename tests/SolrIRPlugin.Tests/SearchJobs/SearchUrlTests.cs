@@ -7,7 +7,7 @@ using Xunit;
 namespace SolrIRPlugin.Tests.SearchJobs
 {
     /// <summary>
-    /// J10: the search URL and query builder are the ones Execute sends, without running them.
+    /// The search URL and query builder are the ones Execute sends, without running them.
     /// </summary>
     [Collection("solr")]
     public class SearchUrlTests

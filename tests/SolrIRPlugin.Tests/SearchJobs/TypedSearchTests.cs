@@ -10,7 +10,7 @@ using Xunit;
 namespace SolrIRPlugin.Tests.SearchJobs
 {
     /// <summary>
-    /// J8 and J9: Execute(SearchType, ...) gives counts, facet values, raw replies and suggestions.
+    /// Execute(SearchType, ...) gives counts, facet values, raw replies and suggestions.
     /// </summary>
     [Collection("solr")]
     public class TypedSearchTests

@@ -13,7 +13,7 @@ using Xunit;
 namespace SolrIRPlugin.Tests.StreamJobs
 {
     /// <summary>
-    /// J15 through IQueryLayer: a browse and a search with useStreamingAPI run as streaming
+    /// Through IQueryLayer: a browse and a search with useStreamingAPI run as streaming
     /// expressions; the reader gives the tuples back as CVSearchResp batches.
     /// </summary>
     [Collection("solr")]

@@ -11,7 +11,7 @@ using Xunit;
 namespace SolrIRPlugin.Tests.StreamJobs
 {
     /// <summary>
-    /// J14: Export and ExportStream write the chosen fields of the matching documents as a report;
+    /// Export and ExportStream write the chosen fields of the matching documents as a report;
     /// closing the stream removes the output as dmConf.isDeleteFile() says.
     /// </summary>
     [Collection("solr")]

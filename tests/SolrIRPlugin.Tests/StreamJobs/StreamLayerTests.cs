@@ -11,7 +11,7 @@ using Xunit;
 namespace SolrIRPlugin.Tests.StreamJobs
 {
     /// <summary>
-    /// J15 through IStreamLayer: streams created by CreateStream, built with BuildStream and
+    /// Through IStreamLayer: streams created by CreateStream, built with BuildStream and
     /// AddStream, run by ExecuteStream and read back as CVSearchResp batches; a gatherNodes (GRAPH)
     /// stream walks from client ids to the content ids of their matching documents.
     /// </summary>

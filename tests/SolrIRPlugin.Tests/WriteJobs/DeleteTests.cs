@@ -8,7 +8,7 @@ using Xunit;
 namespace SolrIRPlugin.Tests.WriteJobs
 {
     /// <summary>
-    /// J12: deletes by query, by delete text, over every host, of versions and of a whole core.
+    /// Deletes by query, by delete text, over every host, of versions and of a whole core.
     /// </summary>
     [Collection("solr")]
     public class DeleteTests

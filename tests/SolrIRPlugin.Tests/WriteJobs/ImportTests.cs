@@ -9,7 +9,7 @@ using Xunit;
 namespace SolrIRPlugin.Tests.WriteJobs
 {
     /// <summary>
-    /// J13: ImportIndex copies the documents of a source core that match the query and the source layer's filters
+    /// ImportIndex copies the documents of a source core that match the query and the source layer's filters
     /// into this layer's core, with the update properties set.
     /// </summary>
     [Collection("solr")]

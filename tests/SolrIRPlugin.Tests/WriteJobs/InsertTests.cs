@@ -9,7 +9,7 @@ using Xunit;
 namespace SolrIRPlugin.Tests.WriteJobs
 {
     /// <summary>
-    /// J11: documents written through the three InsertDocuments forms, SubmitTransaction and Commit are found by a
+    /// Documents written through the three InsertDocuments forms, SubmitTransaction and Commit are found by a
     /// later search, and the reply reports the rows written.
     /// </summary>
     [Collection("solr")]

@@ -7,7 +7,7 @@ using Xunit;
 namespace SolrIRPlugin.Tests.WriteJobs
 {
     /// <summary>
-    /// J11: atomic updates, updates by query and recursive updates sent with UpdateDocuments change the stored
+    /// Atomic updates, updates by query and recursive updates sent with UpdateDocuments change the stored
     /// fields of exactly the documents they name.
     /// </summary>
     [Collection("solr")]

@@ -6,7 +6,7 @@ using Xunit;
 namespace SolrIRPlugin.Tests.WriteJobs
 {
     /// <summary>
-    /// J11: the rules of the update text the builders write (control characters, CDATA, null="true", replace).
+    /// The rules of the update text the builders write (control characters, CDATA, null="true", replace).
     /// </summary>
     [Collection("solr")]
     public class UpdateTextTests
