@@ -1,7 +1,7 @@
 namespace DM2WebLib
 {
     /// <summary>
-    /// Holds the log levels that SolrQueryLayer.12.cs imports with "using static".
+    /// Holds the log levels that SolrQueryLayer.StreamingAndExport.cs imports with "using static".
     /// </summary>
     public static class InfoRetrievalProxy
     {
