@@ -1,4 +1,3 @@
-using CvDotNetCoreStub;
 using org.apache.solr.SolrSharp.Configuration;
 using org.apache.solr.SolrSharp.Query;
 using Newtonsoft.Json;
@@ -671,7 +670,7 @@ namespace SolrIRPlugin
                             {
                                 foreach (StatsQueryMap statsQueryParameterList in statsQueryMap[defaultFieldName])
                                 {
-                                    if (statsQueryParameterList.statsQuery.Equals(queryStat.Query, CvStringComparison.InvariantCultureIgnoreCase))
+                                    if (statsQueryParameterList.statsQuery.Equals(queryStat.Query, StringComparison.InvariantCultureIgnoreCase))
                                     {
                                         statsQueryParam = statsQueryParameterList.statsParam;
                                         foundEntryForStatsQuery = true;

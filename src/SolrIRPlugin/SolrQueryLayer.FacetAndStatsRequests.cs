@@ -1,4 +1,3 @@
-using CvDotNetCoreStub;
 using CvDNXManagedLogger;
 using Pelvevel.InfoRetrieval;
 using DM2WebLib;
@@ -163,13 +162,13 @@ namespace SolrIRPlugin
                     {
                         //For File System facet, Ignore any email based facets
                         if (!enableFileSearch && enableEmailSearch &&
-                            Pelvevel.InfoRetrieval.Constants.IProfileFields.FileSystemOnlyFacets.Any(f => string.Equals(f, s, CvStringComparison.InvariantCultureIgnoreCase)))
+                            Pelvevel.InfoRetrieval.Constants.IProfileFields.FileSystemOnlyFacets.Any(f => string.Equals(f, s, StringComparison.InvariantCultureIgnoreCase)))
                         {
                             logger.DebugLvl("SolrQueryLayer::SetFacetQuery", ALLogLevels.DEBUG3, $"Ignoring facet [{s}] as it is a file system facet and not applicable for current view");
                             continue;
                         }
                         else if (!enableEmailSearch && enableFileSearch &&
-                            Pelvevel.InfoRetrieval.Constants.IProfileFields.EmailOnlyFacets.Any(f => string.Equals(f, s, CvStringComparison.InvariantCultureIgnoreCase)))
+                            Pelvevel.InfoRetrieval.Constants.IProfileFields.EmailOnlyFacets.Any(f => string.Equals(f, s, StringComparison.InvariantCultureIgnoreCase)))
                         {
                             logger.DebugLvl("SolrQueryLayer::SetFacetQuery", ALLogLevels.DEBUG3, $"Ignoring facet [{s}] as it is a email facet and not applicable for current request");
                             continue;

@@ -1,6 +1,5 @@
 using Pelvevel.InfoRetrieval;
 using Pelvevel.InfoRetrieval.Constants;
-using CvDotNetCoreStub;
 using DM2ContentIndexingMsg;
 using DM2WebLib;
 using org.apache.solr.SolrSharp.Configuration;
@@ -544,8 +543,8 @@ namespace SolrIRPlugin
             {
                 // Both collections ignore case, so suggestions that differ only in case merge. In
                 // the dictionary the last count seen wins.
-                Dictionary<string, int> searchSuggestions = new Dictionary<string, int>(CvStringComparer.InvariantCultureIgnoreCase);
-                HashSet<string> lstSuggestion = new HashSet<string>(CvStringComparer.InvariantCultureIgnoreCase);
+                Dictionary<string, int> searchSuggestions = new Dictionary<string, int>(StringComparer.InvariantCultureIgnoreCase);
+                HashSet<string> lstSuggestion = new HashSet<string>(StringComparer.InvariantCultureIgnoreCase);
                 foreach (DM2SolrFacetResults facet in searchResults.SolrFacetResults)
                 {
                     if (facet.Facets != null)

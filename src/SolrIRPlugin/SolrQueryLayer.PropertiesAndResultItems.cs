@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Xml;
-using CvDotNetCoreStub;
 
 namespace SolrIRPlugin
 {
@@ -301,7 +300,7 @@ namespace SolrIRPlugin
                 case "HasAttachment":
                     // specialFlag is set only for a case-insensitive "true". hasAttach keeps the
                     // raw text whatever it is.
-                    if (propValue != null && propValue.Equals("true", CvStringComparison.InvariantCultureIgnoreCase))
+                    if (propValue != null && propValue.Equals("true", StringComparison.InvariantCultureIgnoreCase))
                     {
                         resultItem.appSpecific.eMail.specialFlag = "HasAttach";
                     }

@@ -2,7 +2,6 @@ using Pelvevel.InfoRetrieval;
 using Pelvevel.InfoRetrieval.Constants;
 using Pelvevel.InfoRetrieval.Utils;
 using Pelvevel.Utils;
-using CvDotNetCoreStub;
 using DM2WebLib;
 using Newtonsoft.Json;
 using org.apache.solr.SolrSharp.Configuration;
@@ -896,7 +895,7 @@ namespace SolrIRPlugin
                     {
                         foreach (databrowseMsg.StringParameter existingCategory in existingCategoriesList)
                         {
-                            if (String.Equals(existingCategory.name, category, CvStringComparison.InvariantCultureIgnoreCase))
+                            if (String.Equals(existingCategory.name, category, StringComparison.InvariantCultureIgnoreCase))
                             {
                                 sortedCategoriesList.Add(existingCategory);
                             }
@@ -933,7 +932,7 @@ namespace SolrIRPlugin
                     {
                         foreach (AppMsg.DCPlatform platform in searchResultsList)
                         {
-                            if (string.Equals(platform.name, platformName, CvStringComparison.InvariantCultureIgnoreCase))
+                            if (string.Equals(platform.name, platformName, StringComparison.InvariantCultureIgnoreCase))
                             {
                                 sortedPlatformList.Add(platform);
                                 // Only the first platform with a given name is moved forward.

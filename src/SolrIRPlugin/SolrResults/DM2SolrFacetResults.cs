@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using CvDotNetCoreStub;
 using org.apache.solr.SolrSharp.Results;
 using org.apache.solr.SolrSharp.Configuration;
 using org.apache.solr.SolrSharp.Indexing;
@@ -76,7 +75,7 @@ namespace SolrIRPlugin.SolrResults
 			{
 				// Names that differ only by case are merged into one entry whose count is their
 				// sum.
-				Dictionary<string, int> lstfacetByNames = new Dictionary<string, int>(CvStringComparer.InvariantCultureIgnoreCase);
+				Dictionary<string, int> lstfacetByNames = new Dictionary<string, int>(StringComparer.InvariantCultureIgnoreCase);
 
 				foreach (XmlNode node in xn.ChildNodes)
 				{

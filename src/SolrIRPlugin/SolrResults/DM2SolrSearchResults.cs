@@ -3,7 +3,6 @@ using org.apache.solr.SolrSharp.Configuration;
 using System;
 using System.Xml;
 using System.Collections.Generic;
-using CvDotNetCoreStub;
 using SolrIRPlugin.SolrQuery;
 
 namespace SolrIRPlugin.SolrResults
@@ -834,11 +833,11 @@ namespace SolrIRPlugin.SolrResults
                     default:
                         // Matching here ignores case, unlike the case labels above, which are
                         // exact.
-                        if (localName.Equals("facets", CvStringComparison.InvariantCultureIgnoreCase))
+                        if (localName.Equals("facets", StringComparison.InvariantCultureIgnoreCase))
                         {
                             PopulateFacets(xn_child, ref facetStats);
                         }
-                        else if (localName.Equals(STATS_QUERIES, CvStringComparison.InvariantCultureIgnoreCase))
+                        else if (localName.Equals(STATS_QUERIES, StringComparison.InvariantCultureIgnoreCase))
                         {
                             PopulateStatsQueries(xn_child, statsQueries, ref queryStats);
                         }
@@ -1006,26 +1005,26 @@ namespace SolrIRPlugin.SolrResults
                 // statistics.
                 if(node.Attributes["name"] != null && !string.IsNullOrEmpty(node.Attributes["name"].Value))
                 {
-                    if(string.Equals(node.Attributes["name"].Value, "totalCount", CvStringComparison.InvariantCultureIgnoreCase))
+                    if(string.Equals(node.Attributes["name"].Value, "totalCount", StringComparison.InvariantCultureIgnoreCase))
                     {
                         // long.Parse throws on empty or non-integer text. Unlike the parse helpers
                         // above, there is no NaN handling or fallback here.
                         this.totalCount = long.Parse(node.InnerText);
                     }
-                    else if (string.Equals(node.Attributes["name"].Value, "offset", CvStringComparison.InvariantCultureIgnoreCase))
+                    else if (string.Equals(node.Attributes["name"].Value, "offset", StringComparison.InvariantCultureIgnoreCase))
                     {
                         this.offset = long.Parse(node.InnerText);
                     }
-                    else if (string.Equals(node.Attributes["name"].Value, "limit", CvStringComparison.InvariantCultureIgnoreCase))
+                    else if (string.Equals(node.Attributes["name"].Value, "limit", StringComparison.InvariantCultureIgnoreCase))
                     {
                         // The limit value is stored in count and exposed through Count.
                         this.count = long.Parse(node.InnerText);
                     }
-                    else if (string.Equals(node.Attributes["name"].Value, "minCount", CvStringComparison.InvariantCultureIgnoreCase))
+                    else if (string.Equals(node.Attributes["name"].Value, "minCount", StringComparison.InvariantCultureIgnoreCase))
                     {
                         this.minCount = long.Parse(node.InnerText);
                     }
-                    else if (string.Equals(node.Attributes["name"].Value, "minCountStats", CvStringComparison.InvariantCultureIgnoreCase))
+                    else if (string.Equals(node.Attributes["name"].Value, "minCountStats", StringComparison.InvariantCultureIgnoreCase))
                     {
                         this.minCountStats = new DM2Statistics(node.ChildNodes);
                     }
