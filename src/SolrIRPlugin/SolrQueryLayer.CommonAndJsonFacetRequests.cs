@@ -14,6 +14,7 @@ using databrowseMsg;
 using SolrIRPlugin.SolrQuery;
 using org.apache.solr.SolrSharp.Query;
 using org.apache.solr.SolrSharp;
+using ErrorMessageFramework.ErrorCode;
 namespace SolrIRPlugin
 {
     public partial class SolrQueryLayer : IQueryLayer
@@ -568,7 +569,7 @@ namespace SolrIRPlugin
                                    from msg in ((JArray)item["errorMessages"]).ToObject<List<string>>()
                                    select msg).ToList();
 
-                schError.error = new ErrorObj() { errorCode = 12605, errorMsg = "Error during config operation." };
+                schError.error = new ErrorObj() { errorCode = ErrorCodeConstants.INDEXING_ERROR_CODES.SCHEMA_EDIT_FAILED, errorMsg = "Error during config operation." };
             }
             else if (schemaResponse["errorMessages"] != null)
             {
@@ -576,7 +577,7 @@ namespace SolrIRPlugin
                                    from msg in ((JArray)item["errorMessages"]).ToObject<List<string>>()
                                    select msg).ToList();
 
-                schError.error = new ErrorObj() { errorCode = 12605, errorMsg = "Error during config operation." };
+                schError.error = new ErrorObj() { errorCode = ErrorCodeConstants.INDEXING_ERROR_CODES.SCHEMA_EDIT_FAILED, errorMsg = "Error during config operation." };
             }
         }
         #endregion

@@ -17,6 +17,7 @@ using XmlManagedMsg;
 using SolrIRPlugin.SolrQuery;
 using SolrIRPlugin.SolrResults;
 using DM2WebLib.Utils;
+using ErrorMessageFramework.ErrorCode;
 
 namespace SolrIRPlugin
 {
@@ -200,7 +201,7 @@ namespace SolrIRPlugin
                             // throws error 3001.
                             if (SourceQueryLayer == null)
                             {
-                                throw new CustomException(3001, "SourceQueryLayer is empty.Cannot form excludedFields list without source querylayer information");
+                                throw new CustomException(ErrorCodeConstants.SEARCH_ERROR_CODES.QUERY_CONSTRUCT_FAILED, "SourceQueryLayer is empty.Cannot form excludedFields list without source querylayer information");
                             }
                             (option.Value as List<string>)?.ForEach(val => queryBuilder.AddExlcudeField(SourceQueryLayer.GetDefaultSolrFieldName(val)));
                             break;
@@ -618,7 +619,7 @@ namespace SolrIRPlugin
                                                         response.responseString, jsonData);
                         editSchemaResponse.error = new ErrorObj
                         {
-                            errorCode = 12605,
+                            errorCode = ErrorCodeConstants.INDEXING_ERROR_CODES.SCHEMA_EDIT_FAILED,
                             errorMsg = string.Format("Error occured during schema operation with http code [{0}]", response.statusCode)
                         };
                     }
@@ -637,7 +638,7 @@ namespace SolrIRPlugin
                 LogUtil.getLogger().logException(logHdr, e);
                 editSchemaResponse.error = new ErrorObj
                 {
-                    errorCode = 12605,
+                    errorCode = ErrorCodeConstants.INDEXING_ERROR_CODES.SCHEMA_EDIT_FAILED,
                     errorMsg = string.Format("Error during scheme operation with error message [{0}]", e.Message)
                 };
 
@@ -772,7 +773,7 @@ namespace SolrIRPlugin
                                                         response.responseString, jsonData);
                         editConfigResponse.error = new ErrorObj
                         {
-                            errorCode = 12608,
+                            errorCode = ErrorCodeConstants.INDEXING_ERROR_CODES.SOLRCONFIG_EDIT_FAILED,
                             errorMsg = string.Format("Error during solr config operation with http code [{0}] and response [{1}]", response.statusCode, response.responseString)
                         };
                     }
@@ -790,7 +791,7 @@ namespace SolrIRPlugin
                 LogUtil.getLogger().logException(logHdr, e);
                 editConfigResponse.error = new ErrorObj
                 {
-                    errorCode = 12608,
+                    errorCode = ErrorCodeConstants.INDEXING_ERROR_CODES.SOLRCONFIG_EDIT_FAILED,
                     errorMsg = string.Format("Error during solr config operation with error message [{0}]", e.Message)
                 };
 

@@ -3,6 +3,7 @@ using SolrIRPlugin.SolrResults;
 using System.Collections.Generic;
 using Pelvevel.InfoRetrieval;
 using DM2ContentIndexingMsg;
+using ErrorMessageFramework.ErrorCode;
 
 namespace SolrIRPlugin
 {
@@ -41,17 +42,17 @@ namespace SolrIRPlugin
             resp.errList.Add(errInst);
             if (!string.IsNullOrEmpty(solrResults.ErrorMessage))
             {
-                errInst.errorCode = 3023;
+                errInst.errorCode = ErrorCodeConstants.SEARCH_ERROR_CODES.QUERY_EXECUTION_FAILED;
                 errInst.errLogMessage = solrResults.ErrorMessage;
             }
             else if (solrResults.TotalResults == 0)
             {
-                errInst.errorCode = 10357;
+                errInst.errorCode = ErrorCodeConstants.ERASE_DELETE_ERROR_CODES.SELECTED_DOCUMENTS_NOT_FOUND_FOR_ADMIN_DELETE;
                 errInst.errLogMessage = "Selected email(s) not found. Please try refreshing your search results page";
             }
             else
             {
-                errInst.errorCode = 9999;
+                errInst.errorCode = ErrorCodeConstants.CUTOM_ERROR_VALUE;
                 // Packs the counts into one message, for example 5 of 7 deleted gives
                 // "9912CV0X125CV0X127".
                 errInst.errLogMessage = string.Format("{0}{1}{2}{1}{3}", 9912, "CV0X12", solrResults.UpdatedResults, solrResults.TotalResults);
