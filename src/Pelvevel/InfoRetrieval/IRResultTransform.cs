@@ -37,7 +37,7 @@ namespace Pelvevel.InfoRetrieval
         {
             // The constructor does not create the set, so this returns null until AddFacet or
             // AddFacets has run. Setting merges, as for IRQueryRefinement (and lets the facets be read back).
-            get { return (ICollection<IRResultFacet>)this.facets; }
+            get { return this.facets; }
             set { AddFacets(value); }
         }
         public void AddFacets(ICollection<IRResultFacet> paramFacets)
@@ -76,9 +76,9 @@ namespace Pelvevel.InfoRetrieval
             // Name matching here ignores case and removes every match. Null facets and facets
             // without a name are skipped. Returns true when at least one facet was removed.
             if (facets != null && !string.IsNullOrEmpty(paramName))
-                ret = facets.RemoveWhere((Predicate<IRResultFacet>)(facet => facet != null &&
+                ret = facets.RemoveWhere(facet => facet != null &&
                                                                !string.IsNullOrEmpty(facet.Name) &&
-                                                               string.Compare(facet.Name, paramName, true) == 0)) > 0;
+                                                               string.Compare(facet.Name, paramName, true) == 0) > 0;
             return ret;
 
         }

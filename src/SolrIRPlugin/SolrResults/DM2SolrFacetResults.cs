@@ -100,7 +100,7 @@ namespace SolrIRPlugin.SolrResults
 						}
 						else
 						{
-							lstfacetByNames.Add(name, (int)valInt);
+							lstfacetByNames.Add(name, valInt);
 						}
 					}
 				}

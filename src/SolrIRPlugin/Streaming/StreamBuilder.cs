@@ -380,7 +380,7 @@ namespace SolrIRPlugin.Streaming
                 }
                 tStream.AddField(rollupMetrics[metricIdx], StreamConstants.DUPLICATE_GROUP_COUNT);
 
-                groupStatsStream = tStream as StreamExpression;
+                groupStatsStream = tStream;
             }
 
             if (DM2SolrStatsStream.OverAllStats)
@@ -405,7 +405,7 @@ namespace SolrIRPlugin.Streaming
                     // becomes "overallsum(size)".
                     overallStats.AddField(metric, string.Format("{0}{1}", StreamConstants.OVERALL_STAT_PREFIX, metric));
                 }
-                overallStatStream = (StreamExpression)overallStats;
+                overallStatStream = overallStats;
             }
 
             return CombineStreams(overallStatStream, groupStatsStream);
@@ -631,7 +631,7 @@ namespace SolrIRPlugin.Streaming
             }
             if (stat.Buckets.First().Value.Limit > 0)
             {
-                statStream = (StreamExpression)new SortStream(new TopStream(statStream)
+                statStream = new SortStream(new TopStream(statStream)
                 {
                     RecordsToFetch = stat.Buckets.First().Value.Limit,
                     SortBy = stat.Buckets.First().Value.Sort

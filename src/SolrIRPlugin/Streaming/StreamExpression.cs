@@ -143,7 +143,7 @@ namespace SolrIRPlugin.Streaming
             {
                 // A null builder is passed, cast to pick the intended overload of
                 // GetSortingFieldName.
-                indexFieldName = QueryLayer.GetSortingFieldName((DM2SolrQueryBuilder)null, fieldName);
+                indexFieldName = QueryLayer.GetSortingFieldName(null, fieldName);
             }
             return indexFieldName;
         }

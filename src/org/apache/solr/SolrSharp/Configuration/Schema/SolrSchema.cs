@@ -207,11 +207,11 @@ namespace org.apache.solr.SolrSharp.Configuration.Schema
             BaseFieldObject fieldObject;
             if (field.operationType == ApiOperationType.ADD)
             {
-                fieldObject = isDynamicField ? (BaseFieldObject)new AddDynamicFieldObject() : new AddFieldObject();
+                fieldObject = isDynamicField ? new AddDynamicFieldObject() : new AddFieldObject();
             }
             else if (field.operationType == ApiOperationType.UPDATE)
             {
-                fieldObject = isDynamicField ? (BaseFieldObject)new ReplaceDynamicFieldObject() : new ReplaceFieldObject();
+                fieldObject = isDynamicField ? new ReplaceDynamicFieldObject() : new ReplaceFieldObject();
             }
             else
             {
