@@ -418,11 +418,9 @@ namespace SolrIRPlugin
                     DM2SolrStats stat = new DM2SolrStats();
                     queryBuilder.AddStats(stat);
 
-                    List<string> statFieldNames = new List<string>();
-
                     foreach (KeyValuePair<string, StatsRequestHolder> entry in statsRequests)
                     {
-                        statFieldNames = new List<string>();
+                        List<string> statFieldNames = new List<string>();
                         List<StatsFacetRequestHolder> responseStatsFacetRequestHolder = new List<StatsFacetRequestHolder>();
 
                         /* Set stat faceting args as needed*/
@@ -475,8 +473,8 @@ namespace SolrIRPlugin
 
                                 if (!string.IsNullOrEmpty(statQuery))
                                 {
-                                    // statFieldNames is renewed for each stats entry, so each
-                                    // entry carries only its own queries.
+                                    // statFieldNames is declared inside the per-entry loop, so
+                                    // each entry carries only its own queries.
                                     statFieldNames.Add(statQuery);
                                     if (!statsQueryMap.ContainsKey(entry.Value.statsField))
                                     {
