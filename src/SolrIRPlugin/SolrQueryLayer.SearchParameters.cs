@@ -400,76 +400,76 @@ namespace SolrIRPlugin
             // up in the schema again on every call.
             lock (fieldMap)
             {
-            if (!fieldMap.ContainsKey(solrFieldName))
-            {
-                SolrField schemaField = solrSearcher.SolrSchema.GetSolrField(solrFieldName);
-
-                if (schemaField != null && (!schemaField.IsDocValueEnabled || !allowedExportTypes.Any(t=> schemaField.Type == t)))
+                if (!fieldMap.ContainsKey(solrFieldName))
                 {
-                    logger.DebugLvl("SolrQueryLayer:GetSolrFieldForExport", 2, "Field {0} cannot be used in export as it is of type {1} and usedocValues={2}",
-                                                    schemaField.Name, schemaField.Type, schemaField.IsDocValueEnabled);
+                    SolrField schemaField = solrSearcher.SolrSchema.GetSolrField(solrFieldName);
 
-                    List<SolrCopyField> copyFieldList = solrSearcher.SolrSchema.SolrCopyFields.ToList();
-
-                    //Get associated source field if destination field is passed
-                    if (schemaField.IsCopied)
+                    if (schemaField != null && (!schemaField.IsDocValueEnabled || !allowedExportTypes.Any(t=> schemaField.Type == t)))
                     {
-                        // Get the index for the destination field
-                        int index = copyFieldList.FindIndex(cf => cf.DestinationField != null &&
-                        string.Equals(cf.DestinationField.Name, schemaField.Name));
+                        logger.DebugLvl("SolrQueryLayer:GetSolrFieldForExport", 2, "Field {0} cannot be used in export as it is of type {1} and usedocValues={2}",
+                                                        schemaField.Name, schemaField.Type, schemaField.IsDocValueEnabled);
 
-                        // Update the field to the source field
-                        if (index != -1)
+                        List<SolrCopyField> copyFieldList = solrSearcher.SolrSchema.SolrCopyFields.ToList();
+
+                        //Get associated source field if destination field is passed
+                        if (schemaField.IsCopied)
                         {
-                            schemaField = copyFieldList[index].SourceField;
+                            // Get the index for the destination field
+                            int index = copyFieldList.FindIndex(cf => cf.DestinationField != null &&
+                            string.Equals(cf.DestinationField.Name, schemaField.Name));
+
+                            // Update the field to the source field
+                            if (index != -1)
+                            {
+                                schemaField = copyFieldList[index].SourceField;
+                            }
                         }
+
+                        // get the copy fields where the source is current field
+                        List<SolrCopyField> copyFieldsList = copyFieldList.FindAll(cf => cf.SourceField != null
+                                                                        && string.Equals(cf.SourceField.Name, schemaField.Name));
+
+                        // The three checks narrow the candidates step by step: copies of the source,
+                        // copies with docValues, and copies of an export type. Each empty result
+                        // throws with its own message, so the failing step can be told apart.
+                        if (copyFieldsList == null || copyFieldsList.Count == 0)
+                        {
+                            throw new Exception(string.Format("Field:{0} cannot be used in export. Failed to find any copy fields "
+                                                                , schemaField.Name));
+                        }
+
+                        // get the copy fields with docValue enabled
+                        List<SolrCopyField> copyFieldsWithDocValues = copyFieldsList.FindAll(f =>
+                                        f.DestinationField != null && f.DestinationField.IsDocValueEnabled);
+
+                        if (copyFieldsWithDocValues == null || copyFieldsWithDocValues.Count == 0)
+                        {
+                            throw new Exception(string.Format("Field:{0} cannot be used in export. Failed to find any copy fields with docValue enabled "
+                                                                , schemaField.Name));
+                        }
+
+                        //Get the copy field whose type is allowed in export API
+                        List<SolrCopyField> copyFields = copyFieldsWithDocValues.FindAll(f => allowedExportTypes.Any(t => t == f.DestinationField.Type));
+
+                        if (copyFields == null || copyFields.Count == 0)
+                        {
+                            throw new Exception(string.Format("Field:{0} cannot be used in export. Failed to find any copy fields with docValue enabled and supported export types"
+                                                           , schemaField.Name));
+                        }
+
+                        // When several copy fields qualify, the first in schema order is used.
+                        solrField = copyFields[0].DestinationField.Name;
+
+                        logger.DebugLvl("SolrQueryLayer:GetSolrFieldForExport", 2, "Using field {0} instead of {1} to use in export API",
+                            solrField, solrFieldName);
+
+                        fieldMap[solrFieldName] = solrField;
                     }
-
-                    // get the copy fields where the source is current field
-                    List<SolrCopyField> copyFieldsList = copyFieldList.FindAll(cf => cf.SourceField != null
-                                                                    && string.Equals(cf.SourceField.Name, schemaField.Name));
-
-                    // The three checks narrow the candidates step by step: copies of the source,
-                    // copies with docValues, and copies of an export type. Each empty result
-                    // throws with its own message, so the failing step can be told apart.
-                    if (copyFieldsList == null || copyFieldsList.Count == 0)
-                    {
-                        throw new Exception(string.Format("Field:{0} cannot be used in export. Failed to find any copy fields "
-                                                            , schemaField.Name));
-                    }
-
-                    // get the copy fields with docValue enabled
-                    List<SolrCopyField> copyFieldsWithDocValues = copyFieldsList.FindAll(f =>
-                                    f.DestinationField != null && f.DestinationField.IsDocValueEnabled);
-
-                    if (copyFieldsWithDocValues == null || copyFieldsWithDocValues.Count == 0)
-                    {
-                        throw new Exception(string.Format("Field:{0} cannot be used in export. Failed to find any copy fields with docValue enabled "
-                                                            , schemaField.Name));
-                    }
-
-                    //Get the copy field whose type is allowed in export API
-                    List<SolrCopyField> copyFields = copyFieldsWithDocValues.FindAll(f => allowedExportTypes.Any(t => t == f.DestinationField.Type));
-
-                    if (copyFields == null || copyFields.Count == 0)
-                    {
-                        throw new Exception(string.Format("Field:{0} cannot be used in export. Failed to find any copy fields with docValue enabled and supported export types"
-                                                       , schemaField.Name));
-                    }
-
-                    // When several copy fields qualify, the first in schema order is used.
-                    solrField = copyFields[0].DestinationField.Name;
-
-                    logger.DebugLvl("SolrQueryLayer:GetSolrFieldForExport", 2, "Using field {0} instead of {1} to use in export API",
-                        solrField, solrFieldName);
-
-                    fieldMap[solrFieldName] = solrField;
                 }
-            }
-            else
-            {
-                solrField = fieldMap[solrFieldName];
-            }
+                else
+                {
+                    solrField = fieldMap[solrFieldName];
+                }
             }
             return solrField;
         }
