@@ -7,7 +7,7 @@ using Pelvevel.InfoRetrieval;
 using SolrIRPlugin.Tests.Support;
 using Xunit;
 
-namespace SolrIRPlugin.Tests.LayersA
+namespace SolrIRPlugin.Tests.LayerJobs
 {
     /// <summary>
     /// SolrQueryLayerDownloadCenter and SolrQueryLayerSoftwareStore: Execute(SearchType.DataCrawler) answers a

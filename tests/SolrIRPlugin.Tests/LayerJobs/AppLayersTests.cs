@@ -5,7 +5,7 @@ using Pelvevel.InfoRetrieval;
 using SolrIRPlugin.Tests.Support;
 using Xunit;
 
-namespace SolrIRPlugin.Tests.LayersB
+namespace SolrIRPlugin.Tests.LayerJobs
 {
     /// <summary>
     /// Teams, D365, AzureAD: teamsItem, d365Item and azureADItem filled from the documents' fields.

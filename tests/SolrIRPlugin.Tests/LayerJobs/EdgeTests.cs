@@ -6,7 +6,7 @@ using SolrIRPlugin.Tests.Support;
 using SolrStandIn;
 using Xunit;
 
-namespace SolrIRPlugin.Tests.LayersA
+namespace SolrIRPlugin.Tests.LayerJobs
 {
     /// <summary>
     /// The edge family (Edge, EdgeCloud, FS, CloudPaaS, OneDrive, SharePoint, NFS, NFSCloud, VirtualMachine,

@@ -7,7 +7,7 @@ using SolrIRPlugin.SolrResults;
 using SolrIRPlugin.Tests.Support;
 using Xunit;
 
-namespace SolrIRPlugin.Tests.LayersB
+namespace SolrIRPlugin.Tests.LayerJobs
 {
     /// <summary>
     /// Healthcare, Reporting, Notification, RSOLR, Analytics, AllView, Common: their facets, custom properties and

@@ -3,7 +3,7 @@ using Pelvevel.InfoRetrieval;
 using SolrIRPlugin.Tests.Support;
 using Xunit;
 
-namespace SolrIRPlugin.Tests.LayersB
+namespace SolrIRPlugin.Tests.LayerJobs
 {
     /// <summary>
     /// Opens a layer as the host does: options set on the new instance, then Initialize through IQueryLayer.

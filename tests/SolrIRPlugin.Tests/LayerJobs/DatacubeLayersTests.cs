@@ -4,7 +4,7 @@ using Pelvevel.InfoRetrieval;
 using SolrIRPlugin.Tests.Support;
 using Xunit;
 
-namespace SolrIRPlugin.Tests.LayersB
+namespace SolrIRPlugin.Tests.LayerJobs
 {
     /// <summary>
     /// DatacubeFS, DatacubeDbAnalysis, DatacubeGmail, DatacubeGoogleDrive, DatacubeOnedrive, DatacubeSharepoint:

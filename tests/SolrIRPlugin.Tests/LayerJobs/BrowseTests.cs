@@ -6,7 +6,7 @@ using Pelvevel.InfoRetrieval;
 using SolrIRPlugin.Tests.Support;
 using Xunit;
 
-namespace SolrIRPlugin.Tests.LayersA
+namespace SolrIRPlugin.Tests.LayerJobs
 {
     /// <summary>
     /// SolrQueryLayerBrowse: folder drill-down facets, one level below the selected folder.

@@ -6,7 +6,7 @@ using Pelvevel.InfoRetrieval;
 using SolrIRPlugin.Tests.Support;
 using Xunit;
 
-namespace SolrIRPlugin.Tests.LayersB
+namespace SolrIRPlugin.Tests.LayerJobs
 {
     /// <summary>
     /// ExchangeIdx, ExchangeIdxCloud, ExchangeIdxV2Schema, DatacubeExchange: escaped values, e-mail items and the

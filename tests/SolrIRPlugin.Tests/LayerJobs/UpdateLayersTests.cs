@@ -5,7 +5,7 @@ using Pelvevel.InfoRetrieval;
 using SolrIRPlugin.Tests.Support;
 using Xunit;
 
-namespace SolrIRPlugin.Tests.LayersB
+namespace SolrIRPlugin.Tests.LayerJobs
 {
     /// <summary>
     /// UpdateDocs, DeleteDocs, SearchAndUpdateDocs: bulk state update, admin delete with its reply codes and the
