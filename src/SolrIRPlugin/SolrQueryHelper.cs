@@ -211,25 +211,26 @@ namespace SolrIRPlugin
         /// <summary>
         /// An unquoted value with spaces and no operator becomes required terms: "a b" renders as
         /// field:(+a +b). A value with operators is only parenthesised. Quoted phrases and single
-        /// terms pass through unchanged. The rewritten value is stored back into Value.
+        /// terms pass through unchanged. Value itself is left as set, so each call gives the same text.
         /// </summary>
         public override string ToString()
         {
-            bool isEnclosed = Value.StartsWith("\"") && Value.EndsWith("\"");
+            string value = this.Value;
+            bool isEnclosed = value.StartsWith("\"") && value.EndsWith("\"");
             // A leading "NOT " counts as an operator, just like one in the middle.
-            bool isOperatorPresent = this.Value.Contains(" OR ") || this.Value.Contains(" AND ") || this.Value.Contains(" NOT ") || this.Value.StartsWith("NOT ");
+            bool isOperatorPresent = value.Contains(" OR ") || value.Contains(" AND ") || value.Contains(" NOT ") || value.StartsWith("NOT ");
 
-            if (isEnclosed == false && this.Value.Contains(" "))
+            if (isEnclosed == false && value.Contains(" "))
             {
                 if (isOperatorPresent == false)
                 {
                     // Use +<value1> +<value2> +value3 to ensure that each term is there in the document. Do not use OR that would mean any of these need to be there
                     // Adding AND operator does not help as it applies to all, both before and after
-                    this.Value = string.Format("+{0}", this.Value.Replace(" ", " +"));
+                    value = string.Format("+{0}", value.Replace(" ", " +"));
                 }
-                this.Value = string.Format("({0})", this.Value);
+                value = string.Format("({0})", value);
             }
-            return string.Format("{0}:{1}", this.Field, this.Value);
+            return string.Format("{0}:{1}", this.Field, value);
         }
 
         /// <summary>

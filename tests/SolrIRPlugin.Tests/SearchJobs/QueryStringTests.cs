@@ -38,6 +38,9 @@ namespace SolrIRPlugin.Tests.SearchJobs
             Assert.Equal("b,c", SearchDocs.Hits(layer, layer.BuildQueryPrefix("terms", new List<string> { "f" }, new List<string> { "clid" }) + "3"));
             Assert.Equal("a", SearchDocs.Hits(layer, layer.BuildQueryForFacetField("CLIENTID", clients, QueryOperator.OR)));
             Assert.Equal(string.Empty, layer.BuildQuery("EMAIL_SUBJECT", new List<string> { "", null }, QueryOperator.OR));
+            // Rendering a multi-word value again, as for logging, gives the same clause.
+            DM2QueryParameter words = new DM2QueryParameter("subject", "annual report", true);
+            Assert.Equal(words.ToString(), words.ToString());
         }
 
         [Fact]
