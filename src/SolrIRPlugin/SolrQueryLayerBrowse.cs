@@ -129,8 +129,8 @@ namespace SolrIRPlugin
                                             if (separatorIndex < 0)
                                             {
                                                 // When there is no backslash past the browsed
-                                                // folder, a double-slash separator is tried instead.
-                                                separatorIndex = path.IndexOf("//", folder.Length + 1);
+                                                // folder, a forward-slash separator is tried instead.
+                                                separatorIndex = path.IndexOf("/", folder.Length + 1);
                                             }
                                             if (separatorIndex >= 0)
                                             {
@@ -187,8 +187,8 @@ namespace SolrIRPlugin
                                 paramValue = ((databrowseMsg.StringParameter)firstFacetValue).name;
                                 // rootLevel is the number of separators plus one. For example,
                                 // "C:\a" gives 2, so GetNextSubFolder keeps two separators and
-                                // returns the next level down.
-                                rootLevel = paramValue.Count(f => f == '\\') + 1;
+                                // returns the next level down; non-Windows paths count '/'.
+                                rootLevel = paramValue.Count(f => f == (IsNonWindowsSystem ? '/' : '\\')) + 1;
                             }
                         }
 

@@ -48,6 +48,12 @@ namespace SolrIRPlugin.Tests.LayerJobs
             layer.Initialize();
             layer.AddFacet("FOLDER_PATH", new StringParameter { name = "mbx\\Inbox", selected = true });
             Assert.Equal(new[] { "mbx\\Inbox\\a:2", "mbx\\Inbox\\b:1" }, Facet(layer, "FOLDER_PATH").Select(p => p.name + ":" + p.count).OrderBy(n => n));
+
+            // On a non-Windows system the mail folders use '/', and the level is counted in '/'.
+            layer.Initialize();
+            layer.IsNonWindowsSystem = true;
+            layer.AddFacet("FOLDER_PATH", new StringParameter { name = "nx/Inbox", selected = true });
+            Assert.Equal(new[] { "nx/Inbox/a:2", "nx/Inbox/b:1" }, Facet(layer, "FOLDER_PATH").Select(p => p.name + ":" + p.count).OrderBy(n => n));
         }
 
         private static List<StringParameter> Facet(IQueryLayer layer, string name)
@@ -56,7 +62,7 @@ namespace SolrIRPlugin.Tests.LayerJobs
         }
 
         /// <summary>
-        /// A layer with files under C:\a (one directly in it), one under C:\d, one under its sibling C:\ab, one under D:\ and mails in a mailbox's
+        /// A layer with files under C:\a (one directly in it), one under C:\d, one under its sibling C:\ab, one under D:\ and mails in mailbox folders written with '\' and with '/'
         /// folders; each file carries the depth-prefixed levels of its folder path, as the indexer writes them.
         /// </summary>
         private IQueryLayer Connect()
@@ -72,7 +78,10 @@ namespace SolrIRPlugin.Tests.LayerJobs
                 new Dictionary<string, string> { { "CONTENTID", "m1" }, { "FOLDER_PATH", "mbx\\Inbox\\a" } },
                 new Dictionary<string, string> { { "CONTENTID", "m2" }, { "FOLDER_PATH", "mbx\\Inbox\\a\\x" } },
                 new Dictionary<string, string> { { "CONTENTID", "m3" }, { "FOLDER_PATH", "mbx\\Inbox\\b" } },
-                new Dictionary<string, string> { { "CONTENTID", "m4" }, { "FOLDER_PATH", "mbx\\Sent" } });
+                new Dictionary<string, string> { { "CONTENTID", "m4" }, { "FOLDER_PATH", "mbx\\Sent" } },
+                new Dictionary<string, string> { { "CONTENTID", "n1" }, { "FOLDER_PATH", "nx/Inbox/a" } },
+                new Dictionary<string, string> { { "CONTENTID", "n2" }, { "FOLDER_PATH", "nx/Inbox/a/x" } },
+                new Dictionary<string, string> { { "CONTENTID", "n3" }, { "FOLDER_PATH", "nx/Inbox/b" } });
             layer.EnableFacetQuery = true;
             return layer;
         }
