@@ -834,7 +834,7 @@ namespace SolrIRPlugin.Streaming
 
             List<string> groupSortFields = new List<string>();
 
-            _groupInfo.GroupSortBy.ForEach((sortSpec) =>
+            _groupInfo.GroupSortBy?.ForEach((sortSpec) =>
             {
                 string[] sortSpecActual = sortSpec.TrimStart().Split(' ');
                 if (sortSpecActual != null && sortSpecActual.Length > 0)
@@ -854,9 +854,9 @@ namespace SolrIRPlugin.Streaming
                 SourceStream = searchStream
             };
 
-            // GetSortParam returns null when there are no sorts, and String.Join then throws. A
-            // sort is therefore required for grouping.
-            SortStream sortStream = new SortStream { SourceStream = reduceStream, SortBy = String.Join(",", GetSortParam()) };
+            // GetSortParam returns null when there are no sorts; the sort and reduce streams then
+            // refuse the missing sort when the expression is built. A sort is required for grouping.
+            SortStream sortStream = new SortStream { SourceStream = reduceStream, SortBy = String.Join(",", GetSortParam() ?? new List<string>()) };
 
             return sortStream;
         }

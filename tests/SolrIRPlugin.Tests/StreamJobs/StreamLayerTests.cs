@@ -110,11 +110,15 @@ namespace SolrIRPlugin.Tests.StreamJobs
                 .BuildStream("SORT", new Dictionary<string, int> { { "CONTENTID", 0 } });
 
             Exception missing = Assert.Throws<Exception>(() => noQuery.ExecuteStream());
+            SolrQueryLayer unsorted = StreamDocs.Connect(solr);
+            unsorted.GroupingParameter = new Dictionary<string, string> { { "GROUP_RESULTS_BY", "CLIENTID" } };
+            Exception noSort = Assert.Throws<Exception>(() => unsorted.GetStream(StreamDocs.Query(unsorted)).ExecuteStream());
             SolrSearchResponseStreamReader reader = (SolrSearchResponseStreamReader)layer.CreateStream(StreamDecoratorTypes.CVDIFF)
                 .AddStream(Search(layer, StreamDocs.Query(layer))).BuildStream("ID", "CONTENTID").ExecuteStream();
             List<CVSearchResp> batches = StreamDocs.ReadAll(reader);
 
             Assert.Contains("Query string is missing", missing.Message);
+            Assert.Contains("Invalid group input", noSort.Message);
             Assert.Empty(batches);
             Assert.Null(reader.ReadNext());
             Assert.False(reader.EndOfStream);
