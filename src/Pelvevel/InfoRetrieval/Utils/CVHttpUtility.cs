@@ -150,9 +150,8 @@ namespace Pelvevel.InfoRetrieval.Utils
                     throw new SocketException();
 
                 //if timeout
-                if ((e.InnerException != null) &&
-                    (e.InnerException.GetType() == typeof(WebException)) &&
-                    e.InnerException.Message.Equals(timeoutExceptMsg,
+                if ((e.GetType() == typeof(WebException)) &&
+                    e.Message.Equals(timeoutExceptMsg,
                     System.StringComparison.CurrentCultureIgnoreCase))
                 {
                     string searchserver = new Uri(url).Host;
