@@ -4,7 +4,7 @@ namespace Pelvevel.InfoRetrieval
 {
     /// <summary>
     /// One bin (value) of a facet. IRFacetBinComparer treats two bins as equal when their ID, Name
-    /// or friendlyName match and hashes them by ToString(); ToString() is therefore left as the
+    /// or a set friendlyName match and hashes them by ToString(); ToString() is therefore left as the
     /// type name, so every bin has the same hash.
     /// </summary>
     [DataContract]

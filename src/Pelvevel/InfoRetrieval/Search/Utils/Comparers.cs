@@ -5,7 +5,7 @@ using System.Collections.Generic;
 namespace Pelvevel.InfoRetrieval.Search.Utils
 {
     /// <summary>
-    /// Bins are equal when any of ID, Name or friendlyName match, case-sensitively. Unless both
+    /// Bins are equal when any of ID, Name or a set friendlyName match, case-sensitively. Unless both
     /// bins have a non-empty ID and Name, they never compare equal.
     /// </summary>
     internal class IRFacetBinComparer : IEqualityComparer<IRFacetBin>
@@ -21,7 +21,7 @@ namespace Pelvevel.InfoRetrieval.Search.Utils
                 !string.IsNullOrEmpty(rhs.Name))
                 return (string.Compare(lhs.ID, rhs.ID) == 0) || 
                     (string.Compare(lhs.Name, rhs.Name) == 0) || 
-                    (string.Compare(lhs.friendlyName, rhs.friendlyName) == 0);
+                    (!string.IsNullOrEmpty(lhs.friendlyName) && string.Compare(lhs.friendlyName, rhs.friendlyName) == 0);
 
             return ret;
         }
