@@ -62,8 +62,8 @@ namespace SolrIRPlugin.Tests.LayerJobs
         }
 
         /// <summary>
-        /// A layer with files under C:\a (one directly in it), one under C:\d, one under its sibling C:\ab, one under D:\ and mails in mailbox folders written with '\' and with '/'
-        /// folders; each file carries the depth-prefixed levels of its folder path, as the indexer writes them.
+        /// A layer with files under C:\a (one directly in it), one under C:\d, one under its sibling C:\ab, one under D:\ and mails in mailbox
+        /// folders written with '\' and with '/'; each file carries the depth-prefixed levels of its folder path, as the indexer writes them.
         /// </summary>
         private IQueryLayer Connect()
         {
